@@ -1,0 +1,9 @@
+namespace EvnoTec.ZaldeLix.ViewModel.CommandLine
+{
+    /// <summary>
+    /// Text selection range
+    /// </summary>
+    public struct TextSelectionRange
+    {
+    }
+}

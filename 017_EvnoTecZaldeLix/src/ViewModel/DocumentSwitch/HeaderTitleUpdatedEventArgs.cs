@@ -1,0 +1,33 @@
+using System;
+
+namespace EvnoTec.ZaldeLix.ViewModel.DocumentSwitch
+{
+  public class HeaderTitleUpdatedEventArgs : EventArgs
+  {
+    public string PrevName { get; private set; }
+    public string NewName { get; private set; }
+    public IntPtr ParentHwnd { get; private set; }
+
+    public HeaderTitleUpdatedEventArgs(
+          IntPtr parentHwnd,
+          string prevDrawingName,
+          string newDrawingName)
+    {
+      // Null or empty names leave the property null, as does a zero handle for ParentHwnd.
+      if (!string.IsNullOrEmpty(prevDrawingName))
+      {
+        PrevName = prevDrawingName;
+      }
+
+      if (!string.IsNullOrEmpty(newDrawingName))
+      {
+        NewName = newDrawingName;
+      }
+
+      if( IntPtr.Zero != parentHwnd)
+      {
+        ParentHwnd = parentHwnd;
+      }
+    }
+  }
+}

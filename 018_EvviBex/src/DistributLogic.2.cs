@@ -1,0 +1,7 @@
+namespace EvviBex
+{
+    public partial class DistributLogic
+    {
+
+    }
+}

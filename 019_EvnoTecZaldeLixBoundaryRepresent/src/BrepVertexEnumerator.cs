@@ -1,0 +1,27 @@
+using EvnoTec.ZaldeLix.Runtime;
+
+namespace EvnoTec.ZaldeLix.BoundaryRepresentation
+{
+    public sealed partial class BrepVertexEnumerator : EnumeratorBase, global::System.Collections.Generic.IEnumerator<Vertex>
+    {
+        /// <summary>
+        /// Hides the base accessor to return the same native pointer typed as the vertex traverser.
+        /// </summary>
+        internal unsafe ZcBrBrepVertexTraverser * GetUnmanagedObject ()
+        {
+            if(null == this)
+            {
+                return null;
+            }
+            global::System.IntPtr value = this.UnmanagedObject;
+            return ((ZcBrBrepVertexTraverser *) value.ToPointer());
+        }
+
+
+	/// <summary>
+	/// The non-generic Current forwards to the typed Current, so both return the same kind of
+	/// object.
+	/// </summary>
+	protected sealed override object IEnumeratorCurrent { get { return this.Current; } }
+    }
+}
