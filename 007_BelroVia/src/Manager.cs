@@ -84,7 +84,7 @@ namespace BelroVia
             if (null == assem)
                 throw new Exception("Assembly error!");
             // 资源管理器
-            m_resMgr = new ResourceManager("LorneRen.Properties.LorneRen", assem);
+            m_resMgr = new ResourceManager("BelroVia.Properties.BelroVia", assem);
             if (null == m_resMgr)
                 throw new Exception("Fail to construct resource manager");
 

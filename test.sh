@@ -1,0 +1,30 @@
+#!/usr/bin/env bash
+# Builds the solution, runs every test assembly under Mono (in Xvfb when no DISPLAY is set)
+# with the xunit console runner, and ends with "N passed, N failed".
+set -u
+cd "$(dirname "$0")"
+if [ -z "${DISPLAY:-}" ] && [ -z "${IN_XVFB:-}" ]; then
+  IN_XVFB=1 exec xvfb-run -a -s "-screen 0 1280x1024x24" "$0" "$@"
+fi
+export PATH="$(pwd)/stubs/bin:$PATH"
+dotnet build Parts.sln -nologo -v q -clp:ErrorsOnly -nodeReuse:false || { echo "0 passed, 1 failed"; exit 1; }
+runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+passed=0; failed=0; skipped=0; status=0
+for proj in tests/*/*.csproj; do
+  name=$(basename "$proj" .csproj)
+  dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
+  [ -f "$dll" ] || continue
+  log=$(mktemp)
+  mono --debug "$runner" "$dll" -nologo -noshadow -parallel none 2>&1 | tee "$log"
+  line=$(grep -E "^\s*$name\s+Total:" "$log" | tail -1)
+  if [ -z "$line" ]; then failed=$((failed + 1)); status=1; rm -f "$log"; continue; fi
+  t=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line")
+  f=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line")
+  e=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
+  s=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
+  passed=$((passed + t - f - s)); failed=$((failed + f + e)); skipped=$((skipped + s))
+  [ "$((f + e))" -eq 0 ] || status=1
+  rm -f "$log"
+done
+echo "$passed passed, $failed failed, $skipped skipped"
+exit $status
