@@ -7,13 +7,23 @@ if [ -z "${DISPLAY:-}" ] && [ -z "${IN_XVFB:-}" ]; then
   IN_XVFB=1 exec xvfb-run -a -s "-screen 0 1280x1024x24" "$0" "$@"
 fi
 export PATH="$(pwd)/stubs/bin:$PATH"
-dotnet build Parts.sln -nologo -v q -clp:ErrorsOnly -nodeReuse:false || { echo "0 passed, 1 failed"; exit 1; }
+# With arguments (names of test projects, e.g. ZwBase.Tests), builds and runs only those.
+projects=()
+if [ $# -gt 0 ]; then
+  for n in "$@"; do projects+=("tests/$n/$n.csproj"); done
+  for p in "${projects[@]}"; do
+    dotnet build "$p" -nologo -v q -clp:ErrorsOnly -nodeReuse:false || { echo "0 passed, 1 failed"; exit 1; }
+  done
+else
+  projects=(tests/*/*.csproj)
+  dotnet build Parts.sln -nologo -v q -clp:ErrorsOnly -nodeReuse:false || { echo "0 passed, 1 failed"; exit 1; }
+fi
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 passed=0; failed=0; skipped=0; status=0
-for proj in tests/*/*.csproj; do
+for proj in "${projects[@]}"; do
   name=$(basename "$proj" .csproj)
   dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
-  [ -f "$dll" ] || continue
+  [ -f "$dll" ] || { echo "missing $dll" >&2; failed=$((failed + 1)); status=1; continue; }
   log=$(mktemp)
   mono --debug "$runner" "$dll" -nologo -noshadow -parallel none 2>&1 | tee "$log"
   line=$(grep -E "^\s*$name\s+Total:" "$log" | tail -1)
