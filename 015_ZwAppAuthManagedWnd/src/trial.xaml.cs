@@ -256,7 +256,7 @@ namespace ZwAppAuthManagedWnd
                 }
                 if (predataStartPos < strDescStr.Length - 2)
                 {
-                    strpostdesc = strDescStr.Substring(predataStartPos + 2);
+                    strpostdesc = strDescStr.Substring(strDescStr.IndexOf('}') + 1);
                     tb_outofdata_part3.Text = strpostdesc;
                 }
                 tb_outofdata_part2.Text = Properties.ZwAppAuthResources.ID_Trial_30day;
@@ -302,7 +302,7 @@ namespace ZwAppAuthManagedWnd
                 string strpostdesc = "";
                 if (predataStartPos < strDescStr.Length - 2)
                 {
-                    strpostdesc = strDescStr.Substring(predataStartPos + 2);
+                    strpostdesc = strDescStr.Substring(strDescStr.IndexOf('}') + 1);
                     tb_outofdata_part6.Text = strpostdesc;
                 }
                 if (!(strpostdesc.Length > 0))
@@ -367,12 +367,12 @@ namespace ZwAppAuthManagedWnd
             pzPath = System.IO.Path.GetDirectoryName(pzPath);
             if (!string.IsNullOrEmpty(g_sLicenseManagerSubPath))
             {
-                pzPath += @"\";
+                pzPath += System.IO.Path.DirectorySeparatorChar;
                 pzPath += g_sLicenseManagerSubPath;
             }
 
-            string CyvovelLicenseManager = pzPath + @"\ZwLicenseManager.exe";
-            string AuthProdConfig = pzPath + @"\AuthProdConfig.dat";
+            string CyvovelLicenseManager = System.IO.Path.Combine(pzPath, "ZwLicenseManager.exe");
+            string AuthProdConfig = System.IO.Path.Combine(pzPath, "AuthProdConfig.dat");
 
             // Without AuthProdConfig.dat nothing is started and no message is shown; the dialog
             // just closes.
@@ -428,7 +428,6 @@ namespace ZwAppAuthManagedWnd
             {
                 DialogResult = false;
             }
-            g_nTrialExitCode = 0;
         }
 
         public int GetAppExitCode()
