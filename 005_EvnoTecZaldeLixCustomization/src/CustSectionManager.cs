@@ -606,15 +606,15 @@ namespace EvnoTec.ZaldeLix.Customization
         {
             CyvovelClassicCUI.eClassicUiOrient result = CyvovelClassicCUI.eClassicUiOrient.eOriActive;
 
-            if (ToolbarOrient.TOP == toolbarOrient)
+            if (ToolbarOrient.top == toolbarOrient)
                 result = CyvovelClassicCUI.eClassicUiOrient.eOriTop;
-            else if (ToolbarOrient.BOTTOM == toolbarOrient)
+            else if (ToolbarOrient.bottom == toolbarOrient)
                 result = CyvovelClassicCUI.eClassicUiOrient.eOriBottom;
-            else if (ToolbarOrient.LEFT == toolbarOrient)
+            else if (ToolbarOrient.left == toolbarOrient)
                 result = CyvovelClassicCUI.eClassicUiOrient.eOriLeft;
-            else if (ToolbarOrient.RIGHT == toolbarOrient)
+            else if (ToolbarOrient.right == toolbarOrient)
                 result = CyvovelClassicCUI.eClassicUiOrient.eOriRight;
-            else if (ToolbarOrient.FLOAT == toolbarOrient)
+            else if (ToolbarOrient.floating == toolbarOrient)
                 result = CyvovelClassicCUI.eClassicUiOrient.eOriFloat;
 
             return result;
