@@ -368,7 +368,7 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation {
       get {
         // Every read makes a new Shell wrapper with autoDelete set, which the native FaceGetShell
         // call fills in. Two reads never return the same wrapper instance.
-        Shell ret = new Shell(IntPtr.Zero, true);
+        Shell ret = new Shell(new IntPtr(NativeHeap.New((ulong)sizeof(ZcBrShell))), true);
         Interop.Check(Module.FaceGetShell(GetUnmanagedObject(), ret.GetUnmanagedObject()));
         return ret;
       }

@@ -20,6 +20,8 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
   /// </summary>
   [Wrapper("ZcBrElement2d")]
   public sealed class Element2d : Element {
+    internal unsafe Element2d() : base(new IntPtr(NativeHeap.New((ulong)sizeof(ZcBrElement2d))), true) {
+    }
     internal unsafe ZcBrElement2d* GetUnmanagedObject() {
       if(this == null)
         return null;

@@ -5,6 +5,12 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
     [Wrapper("ZcBrElement2dNodeTraverser")]
     public sealed class Element2dNodeEnumerator : EnumeratorBase, global::System.Collections.Generic.IEnumerator<Node>
     {
+        internal unsafe Element2dNodeEnumerator(Element2d element, Node node)
+          : base(new global::System.IntPtr(NativeHeap.New((ulong)sizeof(ZcBrElement2dNodeTraverser))), true)
+        {
+            Interop.Check(Module1.ZcBrElement2dNodeTraverser_setElement2dAndNode(GetUnmanagedObject(), element.GetUnmanagedObject(), null == node ? null : node.GetUnmanagedObject()));
+        }
+
         /// <summary>
         /// Hides the base accessor to return the same native pointer typed as the node traverser.
         /// </summary>

@@ -9,6 +9,8 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
   /// </summary>
   [Wrapper("ZcBrMesh2d")]
   public sealed class Mesh2d : Mesh {
+    internal Mesh2d(System.IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) {
+    }
     internal unsafe ZcBrMesh2d* GetUnmanagedObject() {
       if(this == null)
         return null;

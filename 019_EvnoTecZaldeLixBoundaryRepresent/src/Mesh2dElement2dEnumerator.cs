@@ -8,6 +8,12 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
     [Wrapper("ZcBrMesh2dElement2dTraverser")]
     public sealed class Mesh2dElement2dEnumerator : EnumeratorBase, global::System.Collections.Generic.IEnumerator<Element2d>
     {
+        internal unsafe Mesh2dElement2dEnumerator(Mesh2d mesh, Element2d element)
+          : base(new global::System.IntPtr(NativeHeap.New((ulong)sizeof(ZcBrMesh2dElement2dTraverser))), true)
+        {
+            Interop.Check(Module1.ZcBrMesh2dElement2dTraverser_setMesh2dAndElement2d(GetUnmanagedObject(), mesh.GetUnmanagedObject(), null == element ? null : element.GetUnmanagedObject()));
+        }
+
         /// <summary>
         /// Hides the base accessor to return the same native pointer typed as the element
         /// traverser.

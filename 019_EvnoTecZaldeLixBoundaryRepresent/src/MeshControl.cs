@@ -31,6 +31,8 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
   /// </summary>
   [Wrapper("ZcBrMesh2dControl")]
   public sealed class Mesh2dControl : MeshControl {
+    internal Mesh2dControl(IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) {
+    }
     internal unsafe ZcBrMesh2dControl* GetUnmanagedObject() {
       if(this == null)
         return null;

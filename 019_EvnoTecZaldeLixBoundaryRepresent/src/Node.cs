@@ -9,6 +9,8 @@ namespace EvnoTec.ZaldeLix.BoundaryRepresentation
   /// </summary>
   [Wrapper("ZcBrNode")]
   public class Node : MeshEntity {
+    internal unsafe Node() : base(new System.IntPtr(NativeHeap.New((ulong)sizeof(ZcBrNode))), true) {
+    }
     internal unsafe ZcBrNode* GetUnmanagedObject() {
       if(this == null)
         return null;
