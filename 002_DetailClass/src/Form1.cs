@@ -13,10 +13,10 @@ namespace DetailClass
         /// </summary>
         public List<string> Classes = new List<string>();
         public string projectPath = "";
-        public string classfile = Application.StartupPath + "\\detailclass.ini";
-        public string attrifile = Application.StartupPath + "\\classattri.ini";
-        public string detailfile = Application.StartupPath + "\\detailtemplate.ini";
-        public string jsonfile = Application.StartupPath + "\\longdesc.json";
+        public string classfile = Path.Combine(Application.StartupPath, "detailclass.ini");
+        public string attrifile = Path.Combine(Application.StartupPath, "classattri.ini");
+        public string detailfile = Path.Combine(Application.StartupPath, "detailtemplate.ini");
+        public string jsonfile = Path.Combine(Application.StartupPath, "longdesc.json");
         List<string> Fileds = new List<string>();
         ContextMenu cmtree = new ContextMenu();
         ContextMenu cmlistview1 = new ContextMenu();
@@ -45,10 +45,10 @@ namespace DetailClass
                 {
                     MessageBox.Show(projectPath + "不是合法路径");
                 }
-                classfile = projectPath + "\\sys\\detailclass.ini";
-                attrifile = projectPath + "\\sys\\classattri.ini";
-                detailfile = projectPath + "\\sys\\detailtemplate.ini";
-                jsonfile = projectPath + "\\sys\\longdesc.json";
+                classfile = Path.Combine(projectPath, "sys", "detailclass.ini");
+                attrifile = Path.Combine(projectPath, "sys", "classattri.ini");
+                detailfile = Path.Combine(projectPath, "sys", "detailtemplate.ini");
+                jsonfile = Path.Combine(projectPath, "sys", "longdesc.json");
             }
             if (!File.Exists(classfile))
             {
@@ -59,6 +59,9 @@ namespace DetailClass
                 MessageBox.Show(attrifile + "不存在");
             }
             InitializeComponent();
+            // Set before the window exists: under Mono, setting it on a loading form recreates the
+            // window and runs Form1_Load a second time, which lists everything twice.
+            this.ShowInTaskbar = false;
             initCmTree();
             initCmLv1();
             initCmLv2();
@@ -68,7 +71,6 @@ namespace DetailClass
         private void Form1_Load(object sender, EventArgs e)
         {
             this.TopMost = true;
-            this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterScreen;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Text = Properties.Resources.title;
@@ -365,7 +367,8 @@ namespace DetailClass
         {
             foreach (KeyValuePair<string, string> keyValuePair in FileOpr.ReadAllItems(attrifile, classname))
             {
-                FileOpr.WriteValue(attrifile, subclassname, keyValuePair.Key, keyValuePair.Value);
+                if (FileOpr.ReadItemValue(attrifile, subclassname, keyValuePair.Key, null) == null)
+                    FileOpr.WriteValue(attrifile, subclassname, keyValuePair.Key, keyValuePair.Value);
             }
         }
         /// <summary>
@@ -550,8 +553,8 @@ namespace DetailClass
                 folderBrowserDialog.ShowDialog();
                 if (folderBrowserDialog.SelectedPath != "")
                 {
-                    System.IO.File.Copy(this.classfile, folderBrowserDialog.SelectedPath + "\\sys\\" + Path.GetFileName(this.classfile), true);
-                    System.IO.File.Copy(this.attrifile, folderBrowserDialog.SelectedPath + "\\sys\\" + Path.GetFileName(this.attrifile), true);
+                    System.IO.File.Copy(this.classfile, Path.Combine(folderBrowserDialog.SelectedPath, "sys", Path.GetFileName(this.classfile)), true);
+                    System.IO.File.Copy(this.attrifile, Path.Combine(folderBrowserDialog.SelectedPath, "sys", Path.GetFileName(this.attrifile)), true);
                 }
             }
             if (e.KeyCode == Keys.Escape)
@@ -740,13 +743,16 @@ namespace DetailClass
         }
         private void RegenTree()
         {
+            // Mono selects another node while Clear removes the selected one; BeforeSelect would
+            // then write the outgoing class's stale rows over what SaveFunction has just written.
+            this.treeView1.BeforeSelect -= new TreeViewCancelEventHandler(treeView1_BeforeSelect);
             this.treeView1.Nodes.Clear();
+            this.treeView1.BeforeSelect += new TreeViewCancelEventHandler(treeView1_BeforeSelect);
             this.ReadAllClass();
         }
         /// <summary>
         /// For each child this writes Class[child]=parent and parent[child]="sub", then copies the
-        /// parent's attribute keys onto the child. Keys the child shares with its parent, such as
-        /// "value", take the parent's value on every save.
+        /// parent's attribute keys that the child does not have yet onto the child.
         /// </summary>
         private void WriteAllClass(TreeNode rr)
         {
