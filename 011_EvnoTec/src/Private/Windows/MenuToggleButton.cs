@@ -246,7 +246,7 @@ namespace EvnoTec.Private.Windows
     {
       if (AutomationPeer.ListenerExists(AutomationEvents.InvokePatternOnInvoked))
       {
-        UIElementAutomationPeer peerForElement = UIElementAutomationPeer.CreatePeerForElement((UIElement)this);
+        AutomationPeer peerForElement = UIElementAutomationPeer.CreatePeerForElement((UIElement)this);
         if (peerForElement != null)
           peerForElement.RaiseAutomationEvent(AutomationEvents.InvokePatternOnInvoked);
       }

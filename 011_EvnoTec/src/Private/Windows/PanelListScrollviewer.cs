@@ -68,7 +68,7 @@ namespace EvnoTec.Private.Windows
       if (flag)
       {
         if (this.RibbonPanelListView == null)
-          this.RibbonPanelListView = RibbonUtil.GetDescendantByType((DependencyObject)this, typeof(PanelListView)) as PanelListView;
+          this.RibbonPanelListView = RibbonUtil.GetDescendantByType(this, typeof(PanelListView)) as PanelListView;
         // Reset before the base measure, so afterwards it shows whether the panel list view was
         // measured inside this viewer.
         if (this.RibbonPanelListView != null)
@@ -89,7 +89,7 @@ namespace EvnoTec.Private.Windows
         if (constraint.Width > val1 && constraint.Height > val2)
         {
           if (this.PanelList == null)
-            this.PanelList = RibbonUtil.GetDescendantByType((DependencyObject)this, typeof(RibbonPanelList)) as RibbonPanelList;
+            this.PanelList = RibbonUtil.GetDescendantByType(this, typeof(RibbonPanelList)) as RibbonPanelList;
           if (this.PanelList != null)
             this.PanelList.Measure(new System.Windows.Size(Math.Max(0.0, constraint.Width - val1), Math.Max(0.0, constraint.Height - val2)));
         }

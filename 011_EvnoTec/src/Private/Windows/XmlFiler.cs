@@ -124,6 +124,14 @@ namespace EvnoTec.Private.Windows
         }
 
         /// <summary>
+        /// Move to the first child element of the given name, whatever its cookie
+        /// </summary>
+        public bool MoveToNode(string name)
+        {
+            return MoveToNode(name, null);
+        }
+
+        /// <summary>
         /// Move to one child node which is element and had the given name and cookie
         /// </summary>
         /// <param name="name">node name</param>
