@@ -298,7 +298,7 @@ namespace WelnoRa.Model
                 xmlSourceUrl = sourceUrl + year + @"/" + xmlName;
 
                 string sTempPath = GetSystemTempPath();
-                xmlDestinationPath = sTempPath + @"\" + xmlName;
+                xmlDestinationPath = Path.Combine(sTempPath, xmlName);
 
                 // Only the first matching node is used.
                 break;
@@ -1066,7 +1066,7 @@ namespace WelnoRa.Model
             // Set after the loop, so it is built even when no LocalConfigs node exists.
             xmlSourceUrl = sourceUrl + year + @"/" + xmlName;
             string s = GetSystemTempPath();
-            xmlDestinationPath = s + @"\" + xmlName;
+            xmlDestinationPath = Path.Combine(s, xmlName);
 
             installationDirectory = LoadInstallationDirectory();
         }
@@ -1120,7 +1120,7 @@ namespace WelnoRa.Model
             }
             plugInPath = GetSystemAppdataPath();
             string s = GetSystemTempPath();
-            xmlDestinationPath = s + @"\" + plugIn + "UpdateConfig.xml";
+            xmlDestinationPath = System.IO.Path.Combine(s, plugIn + "UpdateConfig.xml");
         }
 
         public string GetSystemTempPath()
@@ -1137,7 +1137,7 @@ namespace WelnoRa.Model
         public string GetSystemAppdataPath()
         {
             string appDataFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string plugInFolderPath = appDataFolderPath + @"\" + ZALDELIXPlugInPath + @"\" + plugIn + ".bundle";
+            string plugInFolderPath = Path.Combine(appDataFolderPath, ZALDELIXPlugInPath.Replace('\\', Path.DirectorySeparatorChar), plugIn + ".bundle");
             return plugInFolderPath;
         }
 
@@ -1145,7 +1145,7 @@ namespace WelnoRa.Model
         {
             // Depends on the working directory, not the location of the executable.
             string appDataFolderPath = Environment.CurrentDirectory;
-            string plugInFolderPath = appDataFolderPath + @"\" + ApplicationPluginsPath + @"\" + plugIn + ".bundle";
+            string plugInFolderPath = Path.Combine(appDataFolderPath, ApplicationPluginsPath, plugIn + ".bundle");
             return plugInFolderPath;
         }
 
@@ -1255,7 +1255,7 @@ namespace WelnoRa.Model
 
         public void Serialize()
         {
-            string temp = GetSystemTempPath() + @"\" + ZALDELIXSerializeTemp + @"\";
+            string temp = Path.Combine(GetSystemTempPath(), ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(temp))
             {
                 Directory.CreateDirectory(temp);
@@ -1271,7 +1271,7 @@ namespace WelnoRa.Model
         }
         public bool Deserialize()
         {
-            string temp = GetSystemTempPath() + @"\" + ZALDELIXSerializeTemp + @"\";
+            string temp = Path.Combine(GetSystemTempPath(), ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(temp))
             {
                 return false;

@@ -197,7 +197,7 @@ namespace WelnoRa.Model
             bool retValue = true;
             foreach (var data in UpdateConfig.Instance.UpdataInfoDictionary)
             {
-                string destinationPath = LocalConfig.Instance.GetSystemTempPath() + "\\" + data.Value.Name;
+                string destinationPath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), data.Value.Name);
                 if (System.IO.File.Exists(destinationPath))
                 {
                     FileInfo fileInfo = new System.IO.FileInfo(destinationPath);
@@ -244,10 +244,8 @@ namespace WelnoRa.Model
                             }
                             else
                             {
-                                Application.Current.Dispatcher.Invoke(() =>
-                                {
-                                    Application.Current.Shutdown();
-                                });
+                                ShutdownApplication();
+                                return DownloadState.DownloadError;
                             }
                         }
                         else
@@ -265,6 +263,15 @@ namespace WelnoRa.Model
             }
 
             return DownloadState.DownloadSucceed;
+        }
+
+        // Apart from Update, so that the download itself also runs where WPF is not loaded.
+        private static void ShutdownApplication()
+        {
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                Application.Current.Shutdown();
+            });
         }
 
         public static void UnzipToCurrentDirectory(string zipFilePath, string newVersion)

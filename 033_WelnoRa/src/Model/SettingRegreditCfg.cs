@@ -43,7 +43,7 @@ namespace WelnoRa.Model
         private string downloadPath;
         private string ignoreVersion;
         private string subKey = string.Empty;
-        private const string defaultDownloadPath = "ZALDELIX_Download\\";
+        private static readonly string defaultDownloadPath = "ZALDELIX_Download" + Path.DirectorySeparatorChar;
 
 
         private SettingRegreditCfg()
@@ -343,7 +343,7 @@ namespace WelnoRa.Model
         public void Serialize()
         {
             //序列化对象到文件  
-            string filePath =  LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string filePath =  Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(filePath))
             {
                 Directory.CreateDirectory(filePath);
@@ -366,7 +366,7 @@ namespace WelnoRa.Model
         // 返回是否发现缓存文件
         public bool Deserialize()
         {
-            string filePath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string filePath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(filePath))
             {
                 return false;

@@ -201,7 +201,7 @@ namespace WelnoRa.Model
                         upLoadInfoUrl = iArg.Value;
                     }
                 }
-                destinationPath = LocalConfig.Instance.GetSystemTempPath() + "\\ZWUPDHOST.zip";
+                destinationPath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), "ZWUPDHOST.zip");
                 // The version doubles as displayVersion and no vernum is given, since the
                 // updater's own package has none.
                 return new UpdateInfo(version, version, string.Empty, string.Empty, "ZWUPDHOST.zip", sourceUrl, destinationPath, baseVersionArray, upLoadInfoUrl, "ZWUPDHOST");
@@ -318,7 +318,7 @@ namespace WelnoRa.Model
                 {
                     name = LocalConfig.Instance.Product + "_" + LocalConfig.Instance.PlugIn + LocalConfig.Instance.Year + "_" + LocalConfig.Instance.Language + ProductX64 + "_" + vernum + "." + urlSuffix;
                 }
-                destinationPath = LocalConfig.Instance.GetSystemTempPath() + "\\" + name;
+                destinationPath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), name);
                 return new UpdateInfo(version, displayVersion, content, vernum, name, sourceUrl, destinationPath, baseVersionArray, upLoadInfoUrl, curModuleName);
             }
             catch (Exception)
@@ -347,7 +347,7 @@ namespace WelnoRa.Model
         /// </summary>
         public void Serialize()
         {
-            string serializeTempath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string serializeTempath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(serializeTempath))
             {
                 Directory.CreateDirectory(serializeTempath);
@@ -365,7 +365,7 @@ namespace WelnoRa.Model
         /// </summary>
         public bool Deserialize()
         {
-            string serializeTempath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string serializeTempath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(serializeTempath))
             {
                 return false;
@@ -488,7 +488,7 @@ namespace WelnoRa.Model
                 {
                     // The updater's own package is expected unpacked under a folder named after
                     // it, not at the archive path.
-                    updateInfo.DestinationPath = downloadPath + productName_ + "\\" + productName_ + ".exe";
+                    updateInfo.DestinationPath = Path.Combine(downloadPath, productName_, productName_ + ".exe");
                 }
                 updateInfo.PackageSize = packageSize_;
                 UpdataInfoDictionary[newVersion_] = updateInfo;

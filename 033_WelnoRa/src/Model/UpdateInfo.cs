@@ -99,7 +99,7 @@ namespace WelnoRa.Model
         {
             // The file name comes from ToString(), which is not overridden here, so every instance
             // writes to the same file named after the type.
-            string serializeTempath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string serializeTempath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(serializeTempath))
             {
                 Directory.CreateDirectory(serializeTempath);
@@ -117,7 +117,7 @@ namespace WelnoRa.Model
         /// </summary>
         public bool Deserialize()
         {
-            string serializeTempath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp + "\\";
+            string serializeTempath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(serializeTempath))
             {
                 return false;

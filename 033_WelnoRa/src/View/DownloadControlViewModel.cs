@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
 using WelnoRa.Model;
-using WelnoRa.Model.Download;
 using WelnoRa.ViewModel;
 
 namespace WelnoRa.View
@@ -302,7 +301,7 @@ namespace WelnoRa.View
             // 将文件拷贝到可执行目录
             string sourceFilePath = Assembly.GetEntryAssembly().Location;
 
-            string destinationFilePath = CopyFileToFolder(sourceFilePath, LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.ZALDELIXSerializeTemp);
+            string destinationFilePath = CopyFileToFolder(sourceFilePath, Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.ZALDELIXSerializeTemp));
 
             // 安装之前序列化数据
             LocalConfig.Instance.Serialize();
@@ -790,7 +789,7 @@ namespace WelnoRa.View
                 string exePath = item.Value.DestinationPath;
 
                 // 解压插件安装包到临时目录
-                string tmpPlugInPath = LocalConfig.Instance.GetSystemTempPath() + "\\" + LocalConfig.Instance.PlugIn + DateTime.Now.Ticks.ToString();
+                string tmpPlugInPath = Path.Combine(LocalConfig.Instance.GetSystemTempPath(), LocalConfig.Instance.PlugIn + DateTime.Now.Ticks.ToString());
                 ZipFile.ExtractToDirectory(exePath, tmpPlugInPath);
 
                 // 目录过滤

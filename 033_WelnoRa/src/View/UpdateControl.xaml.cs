@@ -126,8 +126,8 @@ namespace WelnoRa.View
                     uploadInfo.languageVersion = Model.LocalConfig.Instance.Language;
                     uploadInfo.updatePackageSize = string.Format("{0:0.00} M", Model.UpdateConfig.Instance.PackageSize / 1024.0f / 1024.0f);
                     string jsonString = uploadInfo.ToJson();
-                    string key = "UPLOAD_KEY_HERE_";
-                    string iv = "UPLOAD_IV_HERE__";
+                    string key = "KEY_PLACEHOLDER_";
+                    string iv = "UPLOADUPDATEINFO";
 
                     string result = Model.UploadInfo.Encrypt(jsonString, key, iv);
 
