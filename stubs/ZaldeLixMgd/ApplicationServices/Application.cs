@@ -13,6 +13,7 @@ namespace EvnoTec.ZaldeLix.ApplicationServices.Core
             { "VERLAN", "en-US" },
             { "CVPORT", 2 },
             { "TILEMODE", 1 },
+            { "LUNITS", (short)2 },
             { "DWGPREFIX", "" },
         };
 
@@ -31,9 +32,11 @@ namespace EvnoTec.ZaldeLix.ApplicationServices.Core
             s_variables[name] = value;
         }
 
-        public static bool TryGetSystemVariable(string name, out object value)
+        /// <summary>The value of a system variable; null when there is none of that name.</summary>
+        public static object TryGetSystemVariable(string name)
         {
-            return s_variables.TryGetValue(name, out value);
+            object value;
+            return s_variables.TryGetValue(name, out value) ? value : null;
         }
 
         /// <summary>Raised when the host has no command running (the host stand-in raises it after each command).</summary>

@@ -1,0 +1,15 @@
+// Stand-in for the CAD host's managed API (EvnoTec.ZaldeLix.Windows.Data): the host's sink for exceptions that
+// plug-ins catch; the stand-in writes them to standard error.
+using System;
+
+namespace EvnoTec.ZaldeLix.Windows.Data
+{
+    public static partial class RibbonUpdataEngine
+    {
+        public static void NetExceptionProcess(Exception exception)
+        {
+            if (exception != null)
+                Console.Error.WriteLine("; exception: " + exception.GetType().FullName + ": " + exception.Message);
+        }
+    }
+}
