@@ -47,17 +47,17 @@ namespace PdmsImport
             // Takes the last path segment as the folder name, so "C:\a\Pelrilin" is copied into
             // desPath\Pelrilin. A path without a backslash gives the whole string, since LastIndexOf
             // returns -1.
-            string sourceFolderName = srcPath.Substring(srcPath.LastIndexOf(@"\") + 1, srcPath.Length - srcPath.LastIndexOf(@"\") - 1);
-            if (!Directory.Exists(desPath + @"\" + sourceFolderName))
+            string sourceFolderName = srcPath.Substring(srcPath.LastIndexOf(Path.DirectorySeparatorChar) + 1, srcPath.Length - srcPath.LastIndexOf(Path.DirectorySeparatorChar) - 1);
+            if (!Directory.Exists(Path.Combine(desPath, sourceFolderName)))
             {
-                Directory.CreateDirectory(desPath + @"\" + sourceFolderName);
+                Directory.CreateDirectory(Path.Combine(desPath, sourceFolderName));
             }
-            desPath = desPath + @"\" + sourceFolderName;
+            desPath = Path.Combine(desPath, sourceFolderName);
             DirectoryInfo source = new DirectoryInfo(srcPath);
             foreach (FileInfo file in source.GetFiles())
             {
                 // Existing files are overwritten, so rerunning refreshes the macro library.
-                File.Copy(file.FullName, desPath + @"\" + file.Name, true);
+                File.Copy(file.FullName, Path.Combine(desPath, file.Name), true);
             }
 
             foreach (DirectoryInfo dir in source.GetDirectories())
@@ -71,24 +71,24 @@ namespace PdmsImport
         /// Data files are resolved against the startup folder so that start.pml carries absolute
         /// paths, which the macro runner reads regardless of its own working directory.
         /// </summary>
-        private static string udatxt = Path.GetFullPath(Application.StartupPath + "\\uda.txt");
-        private static string cocotxt = Path.GetFullPath(Application.StartupPath + "\\conntable.txt");
-        private static string catatxt = Path.GetFullPath(Application.StartupPath + "\\cata.txt");
-        private static string speccreatetxt = Path.GetFullPath(Application.StartupPath + "\\SpecCreate.txt");
-        private static string pipecomptxt = Path.GetFullPath(Application.StartupPath + "\\PipeCompSpecGenerator.txt");
-        private static string nozzlespectxt = Path.GetFullPath(Application.StartupPath + "\\nozzlespec.txt");
-        private static string tempspectxt = Path.GetFullPath(Application.StartupPath + "\\TempSpecGenerator.txt");
-        private static string siteandzone = Path.GetFullPath(Application.StartupPath + "\\sitezone.txt");        
-        private static string structtxt = Path.GetFullPath(Application.StartupPath + "\\struct.txt");
-        private static string axistxt = Path.GetFullPath(Application.StartupPath + "\\axisline.txt");
-        private static string equiptxt = Path.GetFullPath(Application.StartupPath + "\\equip.txt");
-        private static string pipetxt = Path.GetFullPath(Application.StartupPath + "\\pipe.txt");
-        private static string suptxt = Path.GetFullPath(Application.StartupPath + "\\sup.txt");
+        private static string udatxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "uda.txt"));
+        private static string cocotxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "conntable.txt"));
+        private static string catatxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "cata.txt"));
+        private static string speccreatetxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "SpecCreate.txt"));
+        private static string pipecomptxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "PipeCompSpecGenerator.txt"));
+        private static string nozzlespectxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "nozzlespec.txt"));
+        private static string tempspectxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "TempSpecGenerator.txt"));
+        private static string siteandzone = Path.GetFullPath(Path.Combine(Application.StartupPath, "sitezone.txt"));        
+        private static string structtxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "struct.txt"));
+        private static string axistxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "axisline.txt"));
+        private static string equiptxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "equip.txt"));
+        private static string pipetxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "pipe.txt"));
+        private static string suptxt = Path.GetFullPath(Path.Combine(Application.StartupPath, "sup.txt"));
         [STAThread]
         static void Main(string[] args)
         {
 
-            string logfilename = Application.StartupPath + "\\log.txt";
+            string logfilename = Path.Combine(Application.StartupPath, "log.txt");
             // A borderless zero-size form gives the folder dialog an owner window, so the dialog
             // appears centred and in front when no main form exists.
             var hiddenForm = new Form
@@ -99,10 +99,10 @@ namespace PdmsImport
             };
             hiddenForm.Show();
             FolderBrowserDialog openfolder = new FolderBrowserDialog();
-            if (File.Exists(Application.StartupPath + "\\lastpath.txt"))
+            if (File.Exists(Path.Combine(Application.StartupPath, "lastpath.txt")))
             {
                 // The last chosen folder, stored as UTF-8, preselects the dialog.
-                openfolder.SelectedPath = File.ReadAllText(Application.StartupPath + "\\lastpath.txt", Encoding.UTF8);
+                openfolder.SelectedPath = File.ReadAllText(Path.Combine(Application.StartupPath, "lastpath.txt"), Encoding.UTF8);
 
             }
             openfolder.Description = "请选择PDMS安装目录:";
@@ -115,16 +115,16 @@ namespace PdmsImport
             {
                 Environment.Exit(0);
             }
-            if (!File.Exists(openfolder.SelectedPath + "\\pdms.bat"))
+            if (!File.Exists(Path.Combine(openfolder.SelectedPath, "pdms.bat")))
             {
                 Environment.Exit(0);
             }
             hiddenForm.Close();
             // The folder is saved only after it passed the pdms.bat check.
-            File.WriteAllText(Application.StartupPath + "\\lastpath.txt", openfolder.SelectedPath, Encoding.UTF8);
-            CopyFolder(Application.StartupPath + "\\Pelrilin", openfolder.SelectedPath + "\\PMLLIB");
+            File.WriteAllText(Path.Combine(Application.StartupPath, "lastpath.txt"), openfolder.SelectedPath, Encoding.UTF8);
+            CopyFolder(Path.Combine(Application.StartupPath, "Pelrilin"), Path.Combine(openfolder.SelectedPath, "PMLLIB"));
             File.AppendAllText(logfilename, "拷贝系统宏文件成功");
-            File.Copy(Application.StartupPath + "\\ProjectCreation.exe", openfolder.SelectedPath + "\\PelrilinProjectCreation.exe", true);
+            File.Copy(Path.Combine(Application.StartupPath, "ProjectCreation.exe"), Path.Combine(openfolder.SelectedPath, "PelrilinProjectCreation.exe"), true);
             MakeProjPML(openfolder.SelectedPath);
             File.AppendAllText(logfilename, "创建项目生成文件成功");
             // start.pml is written before the batch runs because the project creation step
@@ -135,7 +135,7 @@ namespace PdmsImport
             Process cmd = new Process();
             cmd.StartInfo = new ProcessStartInfo()
             {
-                FileName = openfolder.SelectedPath + "\\ep3dproject.bat",
+                FileName = Path.Combine(openfolder.SelectedPath, "ep3dproject.bat"),
                 WorkingDirectory = openfolder.SelectedPath,
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -155,8 +155,8 @@ namespace PdmsImport
 
         private static void MakeProjPML(string pdmspath)
         {
-            string projfile = pdmspath + "\\ep3dproject.bat";
-            string[] ss = File.ReadAllLines(pdmspath + "\\ProjectCreation.bat");
+            string projfile = Path.Combine(pdmspath, "ep3dproject.bat");
+            string[] ss = File.ReadAllLines(Path.Combine(pdmspath, "ProjectCreation.bat"));
             string newcont = "";
             // Every line of ProjectCreation.bat except the last is kept; the last is replaced by a
             // call to the copied PelrilinProjectCreation.exe with this program's folder as its
@@ -175,7 +175,7 @@ namespace PdmsImport
             // Order inside start.pml matters: UDAs are made in Lexicon before catalogue data in
             // Paragon, and the catalogue and specs are loaded before Design data that refers to
             // them.
-            string startfile = Application.StartupPath + "\\start.pml";
+            string startfile = Path.Combine(Application.StartupPath, "start.pml");
             string txt = "Monitor\n";
             txt += "pml rehash all\n";
             txt += "Admin\n";

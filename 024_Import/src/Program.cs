@@ -18,19 +18,19 @@ namespace Import
         /// then temp\pdms. Moving the executable to a different depth breaks every one of these
         /// paths.
         /// </summary>
-        static string udatxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\uda.txt";
-        static string cocotxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\conntable.txt";
-        static string catatxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\cata.txt";
-        static string speccreatetxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\SpecCreate.txt";
-        static string pipecomptxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\PipeCompSpecGenerator.txt";
-        static string nozzlespectxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\nozzlespec.txt";
-        static string tempspectxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\TempSpecGenerator.txt";
-        static string siteandzone = Application.StartupPath + "\\..\\..\\temp\\pdms\\sitezone.txt";
-        static string structtxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\struct.txt";
-        static string axistxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\axisline.txt";
-        static string equiptxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\equip.txt";
-        static string pipetxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\pipe.txt";
-        static string suptxt = Application.StartupPath + "\\..\\..\\temp\\pdms\\sup.txt";
+        static string udatxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "uda.txt");
+        static string cocotxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "conntable.txt");
+        static string catatxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "cata.txt");
+        static string speccreatetxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "SpecCreate.txt");
+        static string pipecomptxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "PipeCompSpecGenerator.txt");
+        static string nozzlespectxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "nozzlespec.txt");
+        static string tempspectxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "TempSpecGenerator.txt");
+        static string siteandzone = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "sitezone.txt");
+        static string structtxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "struct.txt");
+        static string axistxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "axisline.txt");
+        static string equiptxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "equip.txt");
+        static string pipetxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "pipe.txt");
+        static string suptxt = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "sup.txt");
         /// <summary>
         /// Rewrites a file in place: it is read with the system's ANSI code page and written back
         /// as UTF-8 with a byte-order mark. Running it twice on the same file is not harmless,
@@ -113,19 +113,19 @@ namespace Import
         {
             // These locals shadow the static paths of the same names, so every path inside this
             // method points under directoryPath, not under the startup folder.
-            string udatxt = directoryPath + "\\uda.txt";
-            string cocotxt = directoryPath + "\\conntable.txt";
-            string catatxt = directoryPath + "\\cata.txt";
-            string speccreatetxt = directoryPath + "\\SpecCreate.txt";
-            string pipecomptxt = directoryPath + "\\PipeCompSpecGenerator.txt";
-            string nozzlespectxt = directoryPath + "\\nozzlespec.txt";
-            string tempspectxt = directoryPath + "\\TempSpecGenerator.txt";
-            string siteandzone = directoryPath + "\\sitezone.txt";
-            string structtxt = directoryPath + "\\struct.txt";
-            string axistxt = directoryPath + "\\axisline.txt";
-            string equiptxt = directoryPath + "\\equip.txt";
-            string pipetxt = directoryPath + "\\pipe.txt";
-            string suptxt = directoryPath + "\\sup.txt";
+            string udatxt = Path.Combine(directoryPath, "uda.txt");
+            string cocotxt = Path.Combine(directoryPath, "conntable.txt");
+            string catatxt = Path.Combine(directoryPath, "cata.txt");
+            string speccreatetxt = Path.Combine(directoryPath, "SpecCreate.txt");
+            string pipecomptxt = Path.Combine(directoryPath, "PipeCompSpecGenerator.txt");
+            string nozzlespectxt = Path.Combine(directoryPath, "nozzlespec.txt");
+            string tempspectxt = Path.Combine(directoryPath, "TempSpecGenerator.txt");
+            string siteandzone = Path.Combine(directoryPath, "sitezone.txt");
+            string structtxt = Path.Combine(directoryPath, "struct.txt");
+            string axistxt = Path.Combine(directoryPath, "axisline.txt");
+            string equiptxt = Path.Combine(directoryPath, "equip.txt");
+            string pipetxt = Path.Combine(directoryPath, "pipe.txt");
+            string suptxt = Path.Combine(directoryPath, "sup.txt");
             if (File.Exists(udatxt))
             {
                 File.Delete(udatxt);
@@ -188,12 +188,12 @@ namespace Import
             // Takes the text after the last backslash, for example "C:\a\temp\pdms" gives "pdms".
             // A source path ending in a backslash would give an empty name and copy straight into
             // desPath.
-            String folderName = srcPath.Substring(srcPath.LastIndexOf("\\") + 1, srcPath.Length - srcPath.LastIndexOf("\\") - 1);
-            if (!Directory.Exists(desPath + "\\" + folderName))
+            String folderName = srcPath.Substring(srcPath.LastIndexOf(Path.DirectorySeparatorChar) + 1, srcPath.Length - srcPath.LastIndexOf(Path.DirectorySeparatorChar) - 1);
+            if (!Directory.Exists(Path.Combine(desPath, folderName)))
             {
-                Directory.CreateDirectory(desPath + "\\" + folderName);
+                Directory.CreateDirectory(Path.Combine(desPath, folderName));
             }
-            desPath = desPath + "\\" + folderName;
+            desPath = Path.Combine(desPath, folderName);
             // Cleanup runs on each destination subfolder as the recursion reaches it, so deeper
             // levels are cleaned as well.
             CleanDirectory(desPath);
@@ -203,7 +203,7 @@ namespace Import
             {
                 // Passing true overwrites existing files. Without it, a second run into the same
                 // project folder would throw IOException.
-                System.IO.File.Copy(file.FullName, desPath + "\\" + file.Name, true);
+                System.IO.File.Copy(file.FullName, Path.Combine(desPath, file.Name), true);
             }
             DirectoryInfo[] dirs = dir.GetDirectories();
             foreach (DirectoryInfo info in dirs)
@@ -225,9 +225,9 @@ namespace Import
             dialog.ShowNewFolderButton = true;
             // Pre-selects the folder chosen last time; the file is written only after a non-empty
             // choice.
-            if (File.Exists(Application.StartupPath + "\\lastpack.txt"))
+            if (File.Exists(Path.Combine(Application.StartupPath, "lastpack.txt")))
             {
-                dialog.SelectedPath = File.ReadAllText(Application.StartupPath + "\\lastpack.txt", Encoding.UTF8);
+                dialog.SelectedPath = File.ReadAllText(Path.Combine(Application.StartupPath, "lastpack.txt"), Encoding.UTF8);
             }
             dialog.ShowDialog();
             // Cancelling leaves SelectedPath as it was. When a remembered path was preloaded,
@@ -236,25 +236,25 @@ namespace Import
             {
                 Environment.Exit(0);
             }
-            File.WriteAllText(Application.StartupPath + "\\lastpack.txt", dialog.SelectedPath, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(Application.StartupPath, "lastpack.txt"), dialog.SelectedPath, Encoding.UTF8);
             // A remembered path that no longer exists passes the empty check but is skipped here;
             // in that case nothing is copied or run.
             if (Directory.Exists(dialog.SelectedPath))
             {
                 // CopyFolder places the data in a subfolder named after the last segment of the
                 // source path, "pdms". The log path and the tool paths below rely on that name.
-                string logurl = dialog.SelectedPath + "\\pdms\\log.txt";
+                string logurl = Path.Combine(dialog.SelectedPath, "pdms", "log.txt");
                 // Builds the source from the assembly location rather than StartupPath, then
                 // normalises the "..\.." steps with GetFullPath so that the last path segment is
                 // "pdms".
-                CopyFolder(Path.GetFullPath(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\..\\..\\temp\\pdms"), dialog.SelectedPath);
-                System.IO.File.Copy(Application.StartupPath + "\\pdmsimport.exe", dialog.SelectedPath + "\\pdms\\pdmsimport.exe", true);
-                System.IO.File.Copy(Application.StartupPath + "\\projectcreation.exe", dialog.SelectedPath + "\\pdms\\projectcreation.exe", true);
+                CopyFolder(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "..", "..", "temp", "pdms")), dialog.SelectedPath);
+                System.IO.File.Copy(Path.Combine(Application.StartupPath, "PdmsImport.exe"), Path.Combine(dialog.SelectedPath, "pdms", "PdmsImport.exe"), true);
+                System.IO.File.Copy(Path.Combine(Application.StartupPath, "ProjectCreation.exe"), Path.Combine(dialog.SelectedPath, "pdms", "ProjectCreation.exe"), true);
                 // Written after the copies, so the file records only a copy that has finished.
                 // WriteAllText replaces any earlier log content.
                 File.WriteAllText(logurl, "Ep3d目录拷贝文件成功\n");
                 Process P = new Process();
-                P.StartInfo.FileName = dialog.SelectedPath + "\\pdms\\pdmsimport.exe";
+                P.StartInfo.FileName = Path.Combine(dialog.SelectedPath, "pdms", "PdmsImport.exe");
                 // The import tool runs with the chosen project folder as its working directory,
                 // not the pdms subfolder it lives in.
                 P.StartInfo.WorkingDirectory = dialog.SelectedPath;

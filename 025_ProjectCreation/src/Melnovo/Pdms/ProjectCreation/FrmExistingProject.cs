@@ -49,7 +49,7 @@ namespace Melnovo.Pdms.ProjectCreation
 			if(!Object.Equals(ProjectListdir,null))
 			{
 				// For example, a value of C:\Reg gives C:\Reg\PDMS\ProjectInfo.xml.
-				ProjectInfo.XmlFileNamePath=ProjectListdir+"\\PDMS\\ProjectInfo.xml";
+				ProjectInfo.XmlFileNamePath=Path.Combine(ProjectListdir,"PDMS","ProjectInfo.xml");
 			}
 			this.ExistingProjects=FillTableForExistingProjects();			
 
@@ -198,8 +198,10 @@ namespace Melnovo.Pdms.ProjectCreation
 				
 				// Column 3 is Folder and column 0 is Project, by the column order set in
 				// FillTableForExistingProjects; reordering those columns breaks this lookup.
-				string projPath=this.ExistingProjects.Rows[this.dgExistingProjects.SelectedRows[i].Index][3].ToString();
-				string projName =this.ExistingProjects.Rows[this.dgExistingProjects.SelectedRows[i].Index][0].ToString();  
+				// The row is the one the grid shows, from ExistingProjects or a filtered copy.
+				DataRow projRow=((DataRowView)this.dgExistingProjects.SelectedRows[i].DataBoundItem).Row;
+				string projPath=projRow[3].ToString();
+				string projName =projRow[0].ToString();  
 				if(Directory.Exists(projPath))
 				{
 					// Asks once per selected project; a project whose folder is missing is skipped
@@ -208,10 +210,13 @@ namespace Melnovo.Pdms.ProjectCreation
 					if(result==System.Windows.Forms.DialogResult.Yes)
 					{				
 						Directory.Delete(projPath,true); 
-						// Removes by grid row index, which matches ExistingProjects only while the
-						// grid is bound to that table; after a filter the grid shows a copied
-						// table.
-						this.ExistingProjects.Rows.RemoveAt(this.dgExistingProjects.SelectedRows[i].Index);							
+						// Removes the project from ExistingProjects and, after a filter, from the
+						// copied table that the grid shows.
+						foreach(DataRow existing in this.ExistingProjects.Select())
+						{
+							if(existing[3].ToString()==projPath) this.ExistingProjects.Rows.Remove(existing);
+						}
+						if(projRow.RowState!=DataRowState.Detached) projRow.Table.Rows.Remove(projRow);
 						DeletedProjects.Add(projName);
 					}
 				}
@@ -226,7 +231,7 @@ namespace Melnovo.Pdms.ProjectCreation
 				TextReader  reader = new StreamReader(ProjectInfo.XmlFileNamePath);
 				XmlProjectList PratoList = (XmlProjectList)serializer.Deserialize(reader);
 				reader.Close();				
-				for(int j=0;j<=PratoList.Project.Length-1;j++)
+				for(int j=PratoList.Project.Length-1;j>=0;j--)
 				{	
 					// Matches on the Project field, so every register entry sharing a deleted
 					// project's name is a candidate for removal.
