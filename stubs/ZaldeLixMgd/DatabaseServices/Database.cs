@@ -165,7 +165,7 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
 
         public int Auprec { get; set; } = 0;
 
-        public int LightingUnits { get; set; } = 2;
+        public byte LightingUnits { get; set; } = 2;
 
         public bool TileMode { get; set; } = true;
 

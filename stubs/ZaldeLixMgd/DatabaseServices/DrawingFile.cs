@@ -39,7 +39,7 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
 
         private static bool IsSimple(Type t)
         {
-            return t == typeof(string) || t == typeof(bool) || t == typeof(int) || t == typeof(short) || t == typeof(long) || t == typeof(double)
+            return t == typeof(string) || t == typeof(bool) || t == typeof(int) || t == typeof(short) || t == typeof(byte) || t == typeof(long) || t == typeof(double)
                 || t.IsEnum || t == typeof(Point3d) || t == typeof(Vector3d) || t == typeof(Scale3d) || t == typeof(ObjectId) || t == typeof(Handle)
                 || t == typeof(ResultBuffer);
         }
@@ -347,6 +347,7 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
             if (t == typeof(bool)) return bool.Parse(v);
             if (t == typeof(int)) return int.Parse(v, CultureInfo.InvariantCulture);
             if (t == typeof(short)) return short.Parse(v, CultureInfo.InvariantCulture);
+            if (t == typeof(byte)) return byte.Parse(v, CultureInfo.InvariantCulture);
             if (t == typeof(long)) return long.Parse(v, CultureInfo.InvariantCulture);
             if (t == typeof(double)) return double.Parse(v, CultureInfo.InvariantCulture);
             if (t.IsEnum) return Enum.Parse(t, v, true);
