@@ -24,7 +24,7 @@ namespace BraneVio
         void Init()
         {
             string PelrilinEnv = PelriLinInterface.getPelrilinEnv();
-            PelrilinEnv += "\\sys\\mysqlIpPort.ini";
+            PelrilinEnv = System.IO.Path.Combine(PelrilinEnv, "sys", "mysqlIpPort.ini");
             IniFileHelper iniDate = new IniFileHelper(PelrilinEnv);
             // Missing keys read back as empty strings, which leave the boxes blank and skip the
             // project query.

@@ -22,7 +22,7 @@ namespace BraneVio
         void Init()
         {
             string PelrilinEnv = PelriLinInterface.getPelrilinEnv();
-            PelrilinEnv += "\\sys\\mysqlIpPort.ini";
+            PelrilinEnv = System.IO.Path.Combine(PelrilinEnv, "sys", "mysqlIpPort.ini");
             IniFileHelper iniDate = new IniFileHelper(PelrilinEnv);
             string IPV4Str = iniDate.Read("MySqlServer", "IP", "");
             string LoginPort = iniDate.Read("MySqlServer", "PORT", "");

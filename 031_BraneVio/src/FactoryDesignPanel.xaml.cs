@@ -47,7 +47,7 @@ namespace BraneVio
             
             //初始化时读取current project文件，给控件赋初值
             string pelrilinEnv = PelriLinInterface.getPelrilinEnv();
-            pelrilinEnv += "\\sys\\CurrentProject.ini";
+            pelrilinEnv = System.IO.Path.Combine(pelrilinEnv, "sys", "CurrentProject.ini");
             IniFileHelper iniFileHelper = new IniFileHelper(pelrilinEnv);
             projectName = iniFileHelper.Read("Project", "Name", "");
             userName = iniFileHelper.Read("Project", "User", "");

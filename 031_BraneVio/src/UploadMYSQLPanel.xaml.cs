@@ -21,7 +21,7 @@ namespace BraneVio
         private void Init()
         {
             string pelrilinEnv = PelriLinInterface.getPelrilinEnv();
-            pelrilinEnv += "\\sys\\mysqlIpPort.ini";
+            pelrilinEnv = System.IO.Path.Combine(pelrilinEnv, "sys", "mysqlIpPort.ini");
             IniFileHelper iniFileHelper = new IniFileHelper(pelrilinEnv);
             string ip = iniFileHelper.Read("MySqlServer", "IP", "");
             string port = iniFileHelper.Read("MySqlServer", "PORT", "");

@@ -25,7 +25,7 @@ namespace BraneVio
         private void Init()
         {
             String filePath = PelriLinInterface.getPelrilinEnv();
-            filePath += "\\sys\\mysqlIpPort.ini";
+            filePath = System.IO.Path.Combine(filePath, "sys", "mysqlIpPort.ini");
             IniFileHelper helper = new IniFileHelper(filePath);
             // Missing keys read as empty strings, which leaves the boxes blank and skips the
             // project query.

@@ -24,7 +24,7 @@ namespace BraneVio
         private void Init()
         {
             string mysqlIpPortFilePath = PelriLinInterface.getPelrilinEnv();
-            mysqlIpPortFilePath += "\\sys\\mysqlIpPort.ini";
+            mysqlIpPortFilePath = System.IO.Path.Combine(mysqlIpPortFilePath, "sys", "mysqlIpPort.ini");
 
             IniFileHelper mysqlIniFileHelper = new IniFileHelper(mysqlIpPortFilePath);
             // A missing key reads as an empty string, leaving that field blank.
