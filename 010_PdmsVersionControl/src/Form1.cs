@@ -27,8 +27,8 @@ namespace PdmsVersionControl
             // The installation folder comes from versionbatconfig.ini, which must be readable
             // before the paths below are built.
             ep3dpath = Utils.GetPelrilinPath();
-            versionconfPre = ep3dpath + @"\versioncontrol\config\version";
-            cryptconfPre = ep3dpath + @"\versioncontrol\config\CryptModule";
+            versionconfPre = Path.Combine(ep3dpath, "versioncontrol", "config", "version");
+            cryptconfPre = Path.Combine(ep3dpath, "versioncontrol", "config", "CryptModule");
             PelrilinPre = ep3dpath;
             InitializeComponent();
 
@@ -74,7 +74,7 @@ namespace PdmsVersionControl
         {
             this.Text = "版本控制";
             StartPosition = FormStartPosition.CenterScreen;
-            version.GetVersionListFile = versionconfPre + @"\versionlist.txt";
+            version.GetVersionListFile = Path.Combine(versionconfPre, "versionlist.txt");
             version.ReadVersions();
             AddVersion(this.lbVersion, version.GetVersionLists);
 
@@ -88,7 +88,7 @@ namespace PdmsVersionControl
         {
             this.Text = ("当前版本：" + lbVersion.SelectedItem + "  " + "当前用户：" + lbUser.SelectedItem
                 + "\r\n");
-            user.GetUserListFile = versionconfPre + @"\" + lbVersion.SelectedItem + @"\userlist.txt";
+            user.GetUserListFile = Path.Combine(versionconfPre, Convert.ToString(lbVersion.SelectedItem), "userlist.txt");
             user.ReadUsers();
             AddUser(this.lbUser, user.getUsers);
         }
@@ -101,7 +101,7 @@ namespace PdmsVersionControl
 
         private void btconfig_Click(object sender, EventArgs e)
         {
-            filetree.LoadFile(versionconfPre + @"\" + lbVersion.SelectedItem + @"\" + lbUser.SelectedItem);
+            filetree.LoadFile(Path.Combine(versionconfPre, Convert.ToString(lbVersion.SelectedItem), Convert.ToString(lbUser.SelectedItem)));
 
         }
 
@@ -132,18 +132,18 @@ namespace PdmsVersionControl
         {
             // Runs the clean-up script and waits for it to finish (Wait is true, no timeout), so
             // the copies below are not removed by it afterwards.
-            Interaction.Shell(Path.GetFullPath(PelrilinPre) + @"\build\PELRILINClean.bat", AppWinStyle.NormalFocus, true, -1);
+            Interaction.Shell(Path.Combine(Path.GetFullPath(PelrilinPre), "build", "PELRILINClean.bat"), AppWinStyle.NormalFocus, true, -1);
             if (filetree.m_fileTree.Nodes.Count > 0)
             {
                 filetree.GetAllSelectConfigFile(filetree.m_fileTree.Nodes[0]);
                 // Source root for the copy: config\version\<version>\<user>. Its relative layout
                 // is mirrored under the installation folder.
-                string pdmspath = Path.GetFullPath(versionconfPre + @"\" + lbVersion.SelectedItem + @"\" + lbUser.SelectedItem);
+                string pdmspath = Path.GetFullPath(Path.Combine(versionconfPre, Convert.ToString(lbVersion.SelectedItem), Convert.ToString(lbUser.SelectedItem)));
                 // An empty string from Dir means the folder is missing; nothing is copied in that
                 // case, but the build step below still runs.
                 if (FileSystem.Dir(pdmspath, FileAttribute.Directory) != "")
                 {
-                    DirectoryInfo dir = new DirectoryInfo(Path.GetFullPath(versionconfPre + @"\" + lbVersion.SelectedItem + @"\" + lbUser.SelectedItem));
+                    DirectoryInfo dir = new DirectoryInfo(Path.GetFullPath(Path.Combine(versionconfPre, Convert.ToString(lbVersion.SelectedItem), Convert.ToString(lbUser.SelectedItem))));
                     List<string> files = new List<string>();
                     Getallfiles(pdmspath, ref files);
 
@@ -168,7 +168,7 @@ namespace PdmsVersionControl
 
             }
 
-            string path = PelrilinPre + @"\build\ep3dbuild.bat";
+            string path = Path.Combine(PelrilinPre, "build", "ep3dbuild.bat");
             // An empty selection converts to an empty string, so the build script is looked up
             // only when a version is selected. lbUser.SelectedItem is dereferenced below and must
             // not be null.
@@ -179,17 +179,17 @@ namespace PdmsVersionControl
                 path = Utils.GetPelrilinDesignBuildPath(lbVersion.SelectedItem.ToString(), lbUser.SelectedItem.ToString());
                 if (path != "")
                 {
-                    tbReport.Text = tbReport.Text + PelrilinPre + @"\" + path + "\r\n";
+                    tbReport.Text = tbReport.Text + PelrilinPre + Path.DirectorySeparatorChar + path + "\r\n";
                     // Starts the build script without waiting, so the handler returns while the
                     // script is still running.
-                    Interaction.Shell(PelrilinPre + @"\" + path, AppWinStyle.NormalFocus, false, -1);
+                    Interaction.Shell(PelrilinPre + Path.DirectorySeparatorChar + path, AppWinStyle.NormalFocus, false, -1);
 
                 }
                 else
                 {
                     // The lookup failed here, so the logged path is the installation folder with a
                     // trailing separator and no script name.
-                    tbReport.Text = tbReport.Text + PelrilinPre + @"\" + path + "\r\n";
+                    tbReport.Text = tbReport.Text + PelrilinPre + Path.DirectorySeparatorChar + path + "\r\n";
                 }
 
             }

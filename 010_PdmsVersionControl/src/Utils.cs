@@ -70,7 +70,7 @@ namespace PdmsVersionControl
             string sectionName = "PATH";
             string keyName = "ep3dpath";
             string defaultValue = "";
-            string iniFileLocation = Application.StartupPath + @"\versionbatconfig.ini";
+            string iniFileLocation = Path.Combine(Application.StartupPath, "versionbatconfig.ini");
             GetPrivateProfileString(ref sectionName, ref keyName, ref defaultValue, ref temp, 256, ref iniFileLocation);
             // Keeps the text before the first null. InStr is 1-based and returns 0 when no null is
             // found, which makes the length -1 and causes Left to throw.
@@ -87,7 +87,7 @@ namespace PdmsVersionControl
             System.Collections.Generic.List<string> sections = new System.Collections.Generic.List<string>();
             string temp = new string(' ', 256);
             string defaultValue = "";
-            string iniFileLocation = Application.StartupPath + @"\versionbatconfig.ini";
+            string iniFileLocation = Path.Combine(Application.StartupPath, "versionbatconfig.ini");
             GetPrivateProfileString(ref sectionName, ref keyName, ref defaultValue, ref temp, 256, ref iniFileLocation);
             temp = Strings.Left(temp, Strings.InStr(temp, "\0") - 1);
             return temp.ToString();
