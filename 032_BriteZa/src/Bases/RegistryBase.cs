@@ -623,6 +623,19 @@ namespace BriteZa.Bases
 
 
         /// <summary>
+        /// The system's reg.exe. Mono has no system folder (SystemDirectory is empty), so there it
+        /// is looked up on PATH.
+        /// </summary>
+        private static string RegExePath()
+        {
+            if (Environment.SystemDirectory.Length > 0)
+            {
+                return Path.Combine(Environment.SystemDirectory, "reg.exe");
+            }
+            return (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator).Select(dir => Path.Combine(dir, "reg.exe")).FirstOrDefault(File.Exists) ?? "reg.exe";
+        }
+
+        /// <summary>
         /// Exports the specified registry key to a .reg file.
         /// </summary>
         public static bool ExportRegKey(string root, string path, string exportFilePath, bool is64Bit = true)
@@ -630,7 +643,7 @@ namespace BriteZa.Bases
             try
             {
                 // 1.获取Windows默认的reg.exe的完整路径
-                string regExe = Path.Combine(Environment.SystemDirectory, "reg.exe");
+                string regExe = RegExePath();
                 if (!File.Exists(regExe))
                 {
                     return false;
@@ -691,7 +704,7 @@ namespace BriteZa.Bases
                 }
 
                 // 2.获取Windows默认的reg.exe的完整路径
-                string regExe = Path.Combine(Environment.SystemDirectory, "reg.exe");
+                string regExe = RegExePath();
                 if (!File.Exists(regExe))
                 {
                     return false;

@@ -4,13 +4,10 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BriteZa.Bases;
-using BriteZa.Debug;
 using BriteZa.Tools;
 using WindowsShortcutFactory;
 using Microsoft.Win32;
 using System.Diagnostics;
-using BriteZa.Kernel;
-using BriteZa.Handle;
 
 namespace BriteZa.Forms
 {

@@ -240,7 +240,7 @@ namespace BriteZa.Forms
                 {
                     // The completion message follows the clean call with no result check, so it
                     // reflects only that the call returned.
-                    KeepUserDataForm.CleanUserData(product, language, mainVersion, isQuiet: true);
+                    KeepUserDataForm.CleanUserData(product, language, mainVersion, cleanAppData: true, quiet: true);
                     MessageBox.Show(CleanCompleteInfo, OperateCompleteTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
@@ -380,7 +380,7 @@ namespace BriteZa.Forms
                         // backup enabled then does nothing.
                         if (Directory.Exists(sourceFolder))
                         {
-                            FileBase.CopyDirectory(sourceFolder, backupFolder, isOverWrite: true);
+                            FileBase.CopyDirectory(sourceFolder, backupFolder, overWrite: true);
                         }
                         else
                         {
@@ -396,7 +396,7 @@ namespace BriteZa.Forms
                     {
                         if (Directory.Exists(backupFolder))
                         {
-                            FileBase.CopyDirectory(backupFolder, sourceFolder, isOverWrite: true);
+                            FileBase.CopyDirectory(backupFolder, sourceFolder, overWrite: true);
                             // The registry exports are stored under the per-user backup in a
                             // BriteZaBackup subfolder, so the copy above also brings that
                             // subfolder into the live settings folder. It is removed here. Later

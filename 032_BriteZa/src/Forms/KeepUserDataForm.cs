@@ -321,7 +321,7 @@ namespace BriteZa.Forms
                                     // Directory.Exists has checked the plain path, and it needs an
                                     // absolute path, which GetFolderPath supplies. Any error
                                     // message shows the prefixed form.
-                                    dirpath = "\\\\?\\" + dirpath;
+                                    dirpath = Path.DirectorySeparatorChar == '\\' ? "\\\\?\\" + dirpath : dirpath;
                                     Directory.Delete(dirpath, true);
                                 }
                                 catch (Exception ex)
@@ -344,7 +344,7 @@ namespace BriteZa.Forms
                             {
                                 try
                                 {
-                                    dirpath = "\\\\?\\" + dirpath;
+                                    dirpath = Path.DirectorySeparatorChar == '\\' ? "\\\\?\\" + dirpath : dirpath;
                                     Directory.Delete(dirpath, true);
                                 }
                                 catch (Exception ex2)
@@ -409,6 +409,46 @@ namespace BriteZa.Forms
                 {
                     try
                     {
+                        // The ZWARCH reset fix: only these files of its profile are removed.
+                        if (product2 == "ZWARCH")
+                        {
+                            string localePath = Path.Combine(Path.Combine(appdataDir, product2), mainVersion, language);
+                            List<string> deleteItemPaths = new List<string>
+                            {
+                                Path.Combine(localePath, "libcrypto-1_1-x64.dll"),
+                                Path.Combine(localePath, "libssl-1_1-x64.dll"),
+                                Path.Combine(localePath, "Support", "ZWARCHMenu.mnc"),
+                                Path.Combine(localePath, "Support", "ZWARCHMenu.mnu"),
+                                Path.Combine(localePath, "Support", "ZwAtkw.idx"),
+                                Path.Combine(localePath, "Support", "ZALDELIX.CUIX"),
+                                Path.Combine(localePath, "Support", "ZWARCH.cuix"),
+                                Path.Combine(localePath, "Support", "ZWARCHToolbar.cuix"),
+                                Path.Combine(localePath, "Support", "ZWARCHEarly.cuix"),
+                                Path.Combine(localePath, "Database")
+                            };
+                            foreach (string deleteItemPath in deleteItemPaths)
+                            {
+                                try
+                                {
+                                    if (File.Exists(deleteItemPath))
+                                    {
+                                        File.Delete(deleteItemPath);
+                                    }
+                                    else if (Directory.Exists(deleteItemPath))
+                                    {
+                                        Directory.Delete(deleteItemPath, true);
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    string message = "Unable to delete file: " + deleteItemPath + ", Reason for failure: " + ex.Message;
+                                    if (!errorList2.Contains(message))
+                                    {
+                                        errorList2.Add(message);
+                                    }
+                                }
+                            }
+                        }
                         bool noForcedErrors = errorList2.Count == 0;
                         if (noForcedErrors)
                         {

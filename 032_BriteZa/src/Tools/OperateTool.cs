@@ -120,10 +120,10 @@ namespace BriteZa.Tools
             }
             // The loader values are written whether or not the file was restored. LOADCTRLS is
             // stored as a DWORD with value 9, the other two as strings.
-            RegistryBase.SetRegByPath("HKLM", @"SOFTWARE\EvnoTec\ZALDELIX\" + mainVersion + @"\zh-CN\Applications\TCH_KERNAL", "DESCRIPTION", "");
+            RegistryBase.SetRegByPath("HKLM", @"SOFTWARE\EvnoTec\ZALDELIX\" + mainVersion + @"\zh-CN\Applications\TCH_KERNAL", "DESCRIPTION", "", RegistryValueKind.String);
             RegistryBase.SetRegByPath("HKLM", @"SOFTWARE\EvnoTec\ZALDELIX\" + mainVersion + @"\zh-CN\Applications\TCH_KERNAL", "LOADCTRLS", "9", RegistryValueKind.DWord);
 
-            RegistryBase.SetRegByPath("HKLM", @"SOFTWARE\EvnoTec\ZALDELIX\" + mainVersion + @"\zh-CN\Applications\TCH_KERNAL", "LOADER", "ZwAecKernal.zrx");
+            RegistryBase.SetRegByPath("HKLM", @"SOFTWARE\EvnoTec\ZALDELIX\" + mainVersion + @"\zh-CN\Applications\TCH_KERNAL", "LOADER", "ZwAecKernal.zrx", RegistryValueKind.String);
             return ret;
         }
 
