@@ -149,11 +149,7 @@ namespace EvnoTec.Windows
   public class RibbonListButton : RibbonButton
   {
     private readonly RibbonItemCollection mItems = new RibbonItemCollection();
-    public RibbonListButton()
-    {
-      IsSynchronizedWithCurrentItem = true;
-      mItems.CollectionChanged += (s, e) => { if (Current == null && mItems.Count > 0) Current = mItems[0]; };
-    }
+    public RibbonListButton() { IsSynchronizedWithCurrentItem = true; }
     public RibbonItemCollection Items => mItems;
     public override IEnumerable Children => mItems;
     public RibbonItem Current

@@ -18,8 +18,10 @@ namespace EvnoTec.Windows
   /// <summary>Process-wide ribbon state: the ribbon, toolbox and application menu the host created, settings and events.</summary>
   public static class ComponentManager
   {
-    public static RibbonControl Ribbon { get; set; }
-    public static ToolboxControl ToolBox { get; set; }
+    // The WPF-typed state is held as object, so that the class also loads where only WindowsBase is present.
+    private static object mRibbon, mToolBox, mResources;
+    public static RibbonControl Ribbon { get => (RibbonControl)mRibbon; set => mRibbon = value; }
+    public static ToolboxControl ToolBox { get => (ToolboxControl)mToolBox; set => mToolBox = value; }
     public static ApplicationMenu ApplicationMenu { get; set; }
     public static ComponentSettings Settings { get; } = new ComponentSettings();
     public static ComponentTheme CurrentTheme { get; } = new ComponentTheme();
@@ -38,9 +40,8 @@ namespace EvnoTec.Windows
     public static IRibbonHostService HostService { get; set; } = new RibbonHostService();
 
     /// <summary>The ribbon's shared resources: generic.xaml's dictionary, then the application's.</summary>
-    public static ResourceDictionary Resources => mResources ??=
-      (ResourceDictionary)Application.LoadComponent(new Uri("/ZalvoVan;component/Themes/generic.xaml", UriKind.Relative));
-    private static ResourceDictionary mResources;
+    public static ResourceDictionary Resources => (ResourceDictionary)(mResources ??=
+      Application.LoadComponent(new Uri("/ZalvoVan;component/Themes/generic.xaml", UriKind.Relative)));
     public static T Resource<T>(string key) => Resources[key] is T t ? t : default;
 
     public static event EventHandler<RibbonItemExecutedEventArgs> ItemExecuted;
@@ -67,9 +68,10 @@ namespace EvnoTec.Windows
 
   public class ComponentSettings
   {
-    public KeyTipManager KeyTipManager { get; } = new KeyTipManager();
-    public ApplicationButtonKeyTipPopup ApplicationButtonKeyTipPopup => mPopup ??= new ApplicationButtonKeyTipPopup();
-    private ApplicationButtonKeyTipPopup mPopup;
+    public KeyTipManager KeyTipManager => (KeyTipManager)(mKeyTipManager ??= new KeyTipManager());
+    private object mKeyTipManager;
+    public ApplicationButtonKeyTipPopup ApplicationButtonKeyTipPopup => (ApplicationButtonKeyTipPopup)(mPopup ??= new ApplicationButtonKeyTipPopup());
+    private object mPopup;
     public Themes CurrentTheme { get; set; }
     public bool CanPixelShaderWork { get; set; }
   }

@@ -111,7 +111,7 @@ namespace EvnoTec.Windows
   public class RibbonCommandItemBindings : DependencyObject
   {
     public static bool HasIsCheckedBinding(RibbonToggleButton button) =>
-      EvnoTec.Internal.Windows.RibbonToggleButtonBindings.HasCheckStateBinding(button);
+      button.Bindings != null && EvnoTec.Internal.Windows.RibbonToggleButtonBindings.HasCheckStateBinding(button);
     protected static void OnDependencyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { }
   }
 

@@ -551,7 +551,7 @@ namespace EvnoTec.Windows
                         KeyTipManager keyTipManager = ComponentManager.Settings.KeyTipManager;
                         // A zero wParam means the application is losing activation. Leaving the
                         // application closes the tips.
-                        if (keyTipManager.AreKeyTipsActive && wParam == System.IntPtr.Zero)
+                        if (keyTipManager.AreKeyTipsActive && cwpStruct.wParam == System.IntPtr.Zero)
                         {
                             keyTipManager.CloseAllKeyTips();
                         }

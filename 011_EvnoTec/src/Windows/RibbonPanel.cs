@@ -514,7 +514,7 @@ public class RibbonPanel : PanelDataMgd, ICloneable, IRibbonContentUid, IRibbonA
 
   internal RibbonPanelFrame FloatingFrame
   {
-    get => ValueForRibbonPanelDraggableCollection["Panel_mParentCollection"]?.FloatingFrame;
+    get => ValueForRibbonPanelFrame["Panel_mFloatingFrame"] ?? ValueForRibbonPanelDraggableCollection["Panel_mParentCollection"]?.FloatingFrame;
     set
     {
       ValueForRibbonPanelFrame["Panel_mFloatingFrame"] = value;
