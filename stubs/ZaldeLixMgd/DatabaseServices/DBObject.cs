@@ -7,7 +7,7 @@ using EvnoTec.ZaldeLix.Runtime;
 
 namespace EvnoTec.ZaldeLix.DatabaseServices
 {
-    public partial class DBObject : RXObject
+    public partial class DBObject : GraphicsInterface.Drawable
     {
         internal long m_handle;
         internal Database m_database;

@@ -187,8 +187,12 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
 
         public ObjectId AppendEntity(Entity entity)
         {
+            // A block not yet in a drawing keeps its entities until it is added to one.
             if (Database == null)
-                throw new Runtime.Exception(ErrorStatus.NoDatabase);
+            {
+                m_pending.Add(entity);
+                return ObjectId.Null;
+            }
             return Database.AddObject(entity, ObjectId, null);
         }
 

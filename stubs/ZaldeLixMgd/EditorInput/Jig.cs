@@ -24,6 +24,7 @@ namespace EvnoTec.ZaldeLix.EditorInput
         GovernedByUCSDetect = 4096,
         NoDwgLimitsChecking = 16,
         AcceptOtherInputString = 2048,
+        AcceptMouseUpAsPoint = 256,
     }
 
     public partial class JigPromptOptions
