@@ -33,14 +33,7 @@ public unsafe partial struct MELTARAInstanceTreeNode
         return MeltaraObjects.Free(p);
     }
 
-    public static bool addChild(MELTARAInstanceTreeNode* p, MELTARAInstanceTreeNode* child)
-    {
-        List<IntPtr> children = MeltaraObjects.Get<State>(p).Children;
-        if (null == child || child == p || children.Contains((IntPtr)child))
-            return false;
-        children.Add((IntPtr)child);
-        return true;
-    }
+    public static bool addChild(MELTARAInstanceTreeNode* p, MELTARAInstanceTreeNode* child) { return MeltaraObjects.AddChild(MeltaraObjects.Get<State>(p).Children, p, child); }
 
     public static int getChildCount(MELTARAInstanceTreeNode* p) { return MeltaraObjects.Get<State>(p).Children.Count; }
     public static bool isLeaf(MELTARAInstanceTreeNode* p) { return 0 == getChildCount(p); }
@@ -75,14 +68,7 @@ public unsafe partial struct MELTARAModelTreeNode
     public static MELTARAModelTreeNode* createNode(NodeType type) { return MeltaraObjects.New<MELTARAModelTreeNode>(new State { Type = type }); }
     public static bool destroyNode(MELTARAModelTreeNode* p) { return MeltaraObjects.Free(p); }
 
-    public static bool addChild(MELTARAModelTreeNode* p, MELTARAModelTreeNode* child)
-    {
-        List<IntPtr> children = MeltaraObjects.Get<State>(p).Children;
-        if (null == child || child == p || children.Contains((IntPtr)child))
-            return false;
-        children.Add((IntPtr)child);
-        return true;
-    }
+    public static bool addChild(MELTARAModelTreeNode* p, MELTARAModelTreeNode* child) { return MeltaraObjects.AddChild(MeltaraObjects.Get<State>(p).Children, p, child); }
 
     public static int getChildCount(MELTARAModelTreeNode* p) { return MeltaraObjects.Get<State>(p).Children.Count; }
     public static sbyte* getDatabaseId(MELTARAModelTreeNode* p) { return MeltaraObjects.Text(MeltaraObjects.Get<State>(p).DatabaseId); }

@@ -33,6 +33,15 @@ internal static unsafe class MeltaraObjects
         return true;
     }
 
+    // Puts child once under a tree node; false for no child, the node itself or a child already there.
+    public static bool AddChild(System.Collections.Generic.List<IntPtr> children, void* node, void* child)
+    {
+        if (null == child || child == node || children.Contains((IntPtr)child))
+            return false;
+        children.Add((IntPtr)child);
+        return true;
+    }
+
     // Text handed to callers as a native string that lives as long as the process.
     public static sbyte* Text(string text)
     {
