@@ -19,7 +19,7 @@ namespace AutoSpecGenParse
         /// Three folders up from the executable's folder. GetFullPath resolves the ".." parts so
         /// the files land in one fixed temp\autospec folder.
         /// </summary>
-        static string outputpath = Path.GetFullPath(Application.StartupPath + "\\..\\..\\..\\temp\\autospec");
+        static string outputpath = Path.GetFullPath(Path.Combine(Application.StartupPath, "..", "..", "..", "temp", "autospec"));
         /// <summary>
         /// Writes one sheet name per line, in worksheet order. Each section of the item files
         /// starts with a "spec:" line carrying the same names, so the two can be matched up. Unlike
@@ -30,7 +30,7 @@ namespace AutoSpecGenParse
             List<string> result = new List<string>();
             for(int i=0;i<ParseExcelCells.rg.Worksheets.Count;i++)
                 result.Add(ParseExcelCells.rg.Worksheets[i].Name);
-            File.WriteAllLines(outputpath + "\\specs.txt", result.ToArray());
+            File.WriteAllLines(Path.Combine(outputpath, "specs.txt"), result.ToArray());
         }
 
 
@@ -217,7 +217,7 @@ namespace AutoSpecGenParse
                                     // matched against the next visible row in the same column.
                                     if (j < Settings.cellReg["pipe"][item_en][i].Count - 1)
                                     {
-                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.CurrentWorksheet, curpos.Key, curpos.Value);
+                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.Worksheets[k], curpos.Key, curpos.Value);
                                     }
                                     else
                                     {
@@ -250,7 +250,7 @@ namespace AutoSpecGenParse
             }
             // Written in gb2312 so the Chinese text in names and values keeps that code page.
             // Characters it cannot represent are replaced.
-            File.WriteAllLines(outputpath + "\\pipe.txt", result.ToArray(), Encoding.GetEncoding("gb2312"));
+            File.WriteAllLines(Path.Combine(outputpath, "pipe.txt"), result.ToArray(), Encoding.GetEncoding("gb2312"));
         }
 
 
@@ -383,7 +383,7 @@ namespace AutoSpecGenParse
                                     Utils.logger.AddLog(strcellvalue + ":" + Settings.cellReg["fittings"][item_en][i][j] + "   succeed");
                                     if (j < Settings.cellReg["fittings"][item_en][i].Count - 1)
                                     {
-                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.CurrentWorksheet, curpos.Key, curpos.Value);
+                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.Worksheets[k], curpos.Key, curpos.Value);
                                     }
                                     else
                                     {
@@ -410,7 +410,7 @@ namespace AutoSpecGenParse
                 }
 
             }
-            File.WriteAllLines(outputpath + "\\fittings.txt", result.ToArray(), Encoding.GetEncoding("gb2312"));
+            File.WriteAllLines(Path.Combine(outputpath, "fittings.txt"), result.ToArray(), Encoding.GetEncoding("gb2312"));
         }
 
 
@@ -538,7 +538,7 @@ namespace AutoSpecGenParse
                                     Utils.logger.AddLog(strcellvalue + ":" + Settings.cellReg["flan"][item_en][i][j] + "   succeed");
                                     if (j < Settings.cellReg["flan"][item_en][i].Count - 1)
                                     {
-                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.CurrentWorksheet, curpos.Key, curpos.Value);
+                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.Worksheets[k], curpos.Key, curpos.Value);
                                     }
                                     else
                                     {
@@ -565,7 +565,7 @@ namespace AutoSpecGenParse
                 }
 
             }
-            File.WriteAllLines(outputpath + "\\flan.txt", result.ToArray(), Encoding.GetEncoding("gb2312"));
+            File.WriteAllLines(Path.Combine(outputpath, "flan.txt"), result.ToArray(), Encoding.GetEncoding("gb2312"));
         }
 
 
@@ -693,7 +693,7 @@ namespace AutoSpecGenParse
                                     Utils.logger.AddLog(strcellvalue + ":" + Settings.cellReg["valve"][item_en][i][j] + "   succeed");
                                     if (j < Settings.cellReg["valve"][item_en][i].Count - 1)
                                     {
-                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.CurrentWorksheet, curpos.Key, curpos.Value);
+                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.Worksheets[k], curpos.Key, curpos.Value);
                                     }
                                     else
                                     {
@@ -720,7 +720,7 @@ namespace AutoSpecGenParse
                 }
 
             }
-            File.WriteAllLines(outputpath + "\\valve.txt", result.ToArray(), Encoding.GetEncoding("gb2312"));
+            File.WriteAllLines(Path.Combine(outputpath, "valve.txt"), result.ToArray(), Encoding.GetEncoding("gb2312"));
         }
 
 
@@ -848,7 +848,7 @@ namespace AutoSpecGenParse
                                     Utils.logger.AddLog(strcellvalue + ":" + Settings.cellReg["boltnut"][item_en][i][j] + "   succeed");
                                     if (j < Settings.cellReg["boltnut"][item_en][i].Count - 1)
                                     {
-                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.CurrentWorksheet, curpos.Key, curpos.Value);
+                                        curpos = ParseExcelCells.getNextRowVisibleCell(ParseExcelCells.rg.Worksheets[k], curpos.Key, curpos.Value);
                                     }
                                     else
                                     {
@@ -875,7 +875,7 @@ namespace AutoSpecGenParse
                 }
 
             }
-            File.WriteAllLines(outputpath + "\\boltnut.txt", result.ToArray(), Encoding.GetEncoding("gb2312"));
+            File.WriteAllLines(Path.Combine(outputpath, "boltnut.txt"), result.ToArray(), Encoding.GetEncoding("gb2312"));
         }
     }
 }

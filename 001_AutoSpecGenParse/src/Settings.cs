@@ -37,29 +37,29 @@ namespace AutoSpecGenParse
 
 
             matchcol = new Dictionary<string, List<string>>();
-            string temps = Utils.OperateIniFile.ReadIniData("Match", "pipe", "", Application.StartupPath + @"\settings.ini");
+            string temps = Utils.OperateIniFile.ReadIniData("Match", "pipe", "", System.IO.Path.Combine(Application.StartupPath, "settings.ini"));
             if (temps != "")
             {
                 // Split keeps blanks, so "a, b,," gives "a", " b", "", "". A missing file or key
                 // leaves that category out of matchcol.
                 matchcol.Add("pipe", temps.Split(',').ToList());
             }
-            temps = Utils.OperateIniFile.ReadIniData("Match", "fittings", "", Application.StartupPath + @"\settings.ini");
+            temps = Utils.OperateIniFile.ReadIniData("Match", "fittings", "", System.IO.Path.Combine(Application.StartupPath, "settings.ini"));
             if (temps != "")
             {
                 matchcol.Add("fittings", temps.Split(',').ToList());
             }
-            temps = Utils.OperateIniFile.ReadIniData("Match", "flan", "", Application.StartupPath + @"\settings.ini");
+            temps = Utils.OperateIniFile.ReadIniData("Match", "flan", "", System.IO.Path.Combine(Application.StartupPath, "settings.ini"));
             if (temps != "")
             {
                 matchcol.Add("flan", temps.Split(',').ToList());
             }
-            temps = Utils.OperateIniFile.ReadIniData("Match", "valve", "", Application.StartupPath + @"\settings.ini");
+            temps = Utils.OperateIniFile.ReadIniData("Match", "valve", "", System.IO.Path.Combine(Application.StartupPath, "settings.ini"));
             if (temps != "")
             {
                 matchcol.Add("valve", temps.Split(',').ToList());
             }
-            temps = Utils.OperateIniFile.ReadIniData("Match", "boltnut", "", Application.StartupPath + @"\settings.ini");
+            temps = Utils.OperateIniFile.ReadIniData("Match", "boltnut", "", System.IO.Path.Combine(Application.StartupPath, "settings.ini"));
             if (temps != "")
             {
                 matchcol.Add("boltnut", temps.Split(',').ToList());
