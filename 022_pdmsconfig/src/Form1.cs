@@ -232,9 +232,9 @@ namespace pdmsconfig
         {
             // All three paths are set here and again in the other Read methods, so any one reader
             // leaves every save path ready.
-            colorIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\coloridx.dat";
-            compIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\CompDataToSkey.dat";
-            typeIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\SkeyToType.dat";
+            colorIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "coloridx.dat");
+            compIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "CompDataToSkey.dat");
+            typeIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "SkeyToType.dat");
 
             SuperTabItem tabItem = new SuperTabItem();
             tabItem.GlobalItem = false;
@@ -281,9 +281,9 @@ namespace pdmsconfig
 
         void ReadCompConfig()
         {
-            colorIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\coloridx.dat";
-            compIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\CompDataToSkey.dat";
-            typeIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\SkeyToType.dat";
+            colorIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "coloridx.dat");
+            compIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "CompDataToSkey.dat");
+            typeIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "SkeyToType.dat");
 
             SuperTabItem tabItem = new SuperTabItem();
             tabItem.GlobalItem = false;
@@ -343,9 +343,9 @@ namespace pdmsconfig
 
         void ReadTypeConfig()
         {
-            colorIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\coloridx.dat";
-            compIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\CompDataToSkey.dat";
-            typeIdx = Application.StartupPath + "\\..\\..\\temp\\pdms\\SkeyToType.dat";
+            colorIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "coloridx.dat");
+            compIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "CompDataToSkey.dat");
+            typeIdx = Path.Combine(Application.StartupPath, "..", "..", "temp", "pdms", "SkeyToType.dat");
 
             SuperTabItem tabItem = new SuperTabItem();
             tabItem.GlobalItem = false;

@@ -33,10 +33,11 @@ static class MonoProgram
     /// <summary>Runs exe under Mono in dir and returns its exit code; closed gets the title of each window closed.</summary>
     public static int Run(string exe, string dir, List<string> closed, params string[] titles)
     {
-        var p = Process.Start(new ProcessStartInfo("mono", "--debug \"" + exe + "\"") { WorkingDirectory = dir, UseShellExecute = false });
         XSetErrorHandler(ignore);
+        // Opened first, so that Xvfb does not reset between the last test's program and this one
         IntPtr display = XOpenDisplay(IntPtr.Zero);
         if (display == IntPtr.Zero) throw new InvalidOperationException("no X display");
+        var p = Process.Start(new ProcessStartInfo("mono", "--debug \"" + exe + "\"") { WorkingDirectory = dir, UseShellExecute = false });
         var seen = new Dictionary<IntPtr, DateTime>();
         var done = new HashSet<IntPtr>();
         try
