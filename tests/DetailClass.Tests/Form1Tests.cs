@@ -23,15 +23,14 @@ public class Form1Tests
     }
 
     [Fact]
-    public void MissingIniFiles_ShowTheProgramsMessages_AndTheWindowOpens()
+    public void MissingIniFile_ShowsTheProgramsMessage_AndTheWindowOpens()
     {
-        using (Ui ui = new Ui(Classes, Attris))
+        using (Ui ui = new Ui(Classes, null))
         {
-            // Under the test runner the first argument is no folder, so the constructor warns.
-            Assert.Contains(ui.Messages, m => m.EndsWith("不是合法路径"));
-            Assert.Contains(ui.Messages, m => m.EndsWith("detailclass.ini不存在"));
-            Assert.Contains(ui.Messages, m => m.EndsWith("classattri.ini不存在"));
+            Assert.Equal(new[] { Path.Combine(ui.Dir, "sys", "classattri.ini") + "不存在" }, ui.Messages);
             Assert.True(ui.Form.Visible);
+            Assert.Equal("管道,管道/钢管,阀门", ui.TreeText);
+            Assert.Empty(ui.List(4).Items);
         }
     }
 
@@ -148,6 +147,19 @@ public class Form1Tests
                 "\"attrfile\":{\"DN\":{\"en\":\"DN\",\"cn\":\"公称直径\",\"impl\":\"int\",\"eg\":\"100\"},\"PN\":{\"en\":\"PN\",\"cn\":\"公称压力\",\"impl\":\"float\",\"eg\":\"1.6\"}}," +
                 "\"fields\":[{\"en\":\"spec\",\"cn\":\"规格\"},{\"en\":\"material\",\"cn\":\"材料\"}]}", json);
             Assert.Contains("OK", ui.Messages);
+        }
+    }
+
+    [Fact]
+    public void CtrlP_CopiesTheIniFilesIntoTheChosenProjectsSysFolder()
+    {
+        using (Ui ui = new Ui(Classes, Attris))
+        {
+            string project = Path.Combine(ui.Dir, "other");
+            Directory.CreateDirectory(Path.Combine(project, "sys"));
+            ui.Key(Keys.Control | Keys.P, project);
+            Assert.Equal(ui.Read("detailclass.ini"), File.ReadAllText(Path.Combine(project, "sys", "detailclass.ini"), Ui.Gbk).Replace("\r\n", "\n"));
+            Assert.Equal(ui.Read("classattri.ini"), File.ReadAllText(Path.Combine(project, "sys", "classattri.ini"), Ui.Gbk).Replace("\r\n", "\n"));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using DetailClass;
@@ -20,32 +21,40 @@ sealed class Ui : IDisposable
     public Form1 Form;
     readonly Timer timer = new Timer { Interval = 50 };
 
+    [DllImport("__Internal")]
+    static extern int mono_runtime_set_main_args(int argc, string[] argv);
+
+    /// <summary>Starts the program as "DetailClass.exe DIR" with the INI files (those not null) in DIR/sys.</summary>
     public Ui(string classIni, string attriIni, string templateIni = "")
     {
-        Directory.CreateDirectory(Dir);
+        Directory.CreateDirectory(Path.Combine(Dir, "sys"));
         timer.Tick += Answer;
         timer.Start();
         Write("detailclass.ini", classIni);
         Write("classattri.ini", attriIni);
         Write("detailtemplate.ini", templateIni);
+        mono_runtime_set_main_args(2, new[] { Path.Combine(Dir, "DetailClass.exe"), Dir });
         Form = new Form1();
-        Form.classfile = Path.Combine(Dir, "detailclass.ini");
-        Form.attrifile = Path.Combine(Dir, "classattri.ini");
-        Form.detailfile = Path.Combine(Dir, "detailtemplate.ini");
-        Form.jsonfile = Path.Combine(Dir, "longdesc.json");
         Form.Show();
         Application.DoEvents();
     }
 
-    public void Write(string name, string text) => File.WriteAllText(Path.Combine(Dir, name), text.Replace("\n", "\r\n"), Gbk);
-    public string Read(string name) => File.ReadAllText(Path.Combine(Dir, name), Gbk).Replace("\r\n", "\n");
+    public void Write(string name, string text)
+    {
+        if (text != null) File.WriteAllText(Path.Combine(Dir, "sys", name), text.Replace("\n", "\r\n"), Gbk);
+    }
+
+    public string Read(string name) => File.ReadAllText(Path.Combine(Dir, "sys", name), Gbk).Replace("\r\n", "\n");
 
     void Answer(object sender, EventArgs e)
     {
         foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
         {
             TextBox box = f.Controls.OfType<TextBox>().FirstOrDefault();
-            if (box != null)
+            FolderBrowserDialog folder = f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f) as FolderBrowserDialog;
+            if (folder != null)
+                folder.SelectedPath = Answers.Dequeue();
+            else if (box != null)
                 box.Text = Answers.Count > 0 ? Answers.Dequeue() : "";
             else
                 Messages.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f));
@@ -68,6 +77,13 @@ sealed class Ui : IDisposable
     {
         foreach (string a in answers) Answers.Enqueue(a);
         typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, new object[] { null, null });
+        Application.DoEvents();
+    }
+
+    public void Key(Keys keys, params string[] answers)
+    {
+        foreach (string a in answers) Answers.Enqueue(a);
+        typeof(Form1).GetMethod("Form1_KeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, new object[] { Form, new KeyEventArgs(keys) });
         Application.DoEvents();
     }
 
