@@ -135,7 +135,7 @@ namespace EvnoTec.ZaldeLix.MidaVex
                     }
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 RibbonUpdataEngine.NetExceptionProcess(ex);
             }

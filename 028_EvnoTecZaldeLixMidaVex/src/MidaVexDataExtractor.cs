@@ -18,13 +18,6 @@ using EvnoTec.ZaldeLix.Windows.Data;
 namespace EvnoTec.ZaldeLix.MidaVex
 {
   /// <summary>
-  /// The delegate for progress status chenge notify.
-  /// </summary>
-  /// <param name="sender">the object who triggers the event</param>
-  /// <param name="args">the event argments</param>
-  public delegate void MidaVexProgressHandler(object sender, MidaVexProgressEventArgs args);
-
-  /// <summary>
   /// This class colleciones object type information
   /// and export the data according those types.
   /// 
@@ -353,11 +346,11 @@ namespace EvnoTec.ZaldeLix.MidaVex
                 if (!m_allTypeDescriptors.ContainsKey(key))
                   m_allTypeDescriptors[key] = new MidaVexIfcTypeDef(dwgName);
 
-                MidaVexIfcTypeDef type = m_allTypeDescriptors[key] as MidaVexIfcTypeDef;
-                if (type != null)
+                MidaVexIfcTypeDef ifcType = m_allTypeDescriptors[key] as MidaVexIfcTypeDef;
+                if (ifcType != null)
                 {
-                  type.IsInUse = true;
-                  type.AddProperties(idTemp);
+                  ifcType.IsInUse = true;
+                  ifcType.AddProperties(idTemp);
                 }
               }
             }
@@ -376,11 +369,11 @@ namespace EvnoTec.ZaldeLix.MidaVex
                   if (!m_allTypeDescriptors.ContainsKey(key))
                     m_allTypeDescriptors[key] = new MidaVexBlockReferenceTypeDef(btr.Name);
 
-                  MidaVexBlockReferenceTypeDef type = m_allTypeDescriptors[key] as MidaVexBlockReferenceTypeDef;
-                  if (type != null)
+                  MidaVexBlockReferenceTypeDef blockType = m_allTypeDescriptors[key] as MidaVexBlockReferenceTypeDef;
+                  if (blockType != null)
                   {
-                    type.IsInUse = true;
-                    type.AddProperties(idTemp);
+                    blockType.IsInUse = true;
+                    blockType.AddProperties(idTemp);
                   }
                 }
               }              

@@ -50,14 +50,14 @@ namespace EvnoTec.ZaldeLix.MidaVex {
       if (!string.IsNullOrEmpty(m_relative)) {
         if (!string.IsNullOrEmpty(rootdir)) {
           StringBuilder sb = new StringBuilder(rootdir);
-          sb.Append("\\" + m_relative);
+          sb.Append(Path.DirectorySeparatorChar + m_relative);
           resolved = sb.ToString();
         }
         else {
           resolved = m_relative;
         }
         // Joining C:\A and .\b.dwg gives C:\A\.\b.dwg, which becomes C:\A\b.dwg.
-        resolved = resolved.Replace("\\.\\", "\\");
+        resolved = resolved.Replace(Path.DirectorySeparatorChar + "." + Path.DirectorySeparatorChar, Path.DirectorySeparatorChar.ToString());
         resolved = FindFile(resolved);
         if (resolved.Length > 0)
           return resolved;

@@ -1795,7 +1795,7 @@ namespace EvnoTec.ZaldeLix.MidaVex
         {
             foreach (MidaVexRefineDataColumn col in this)
             {
-                if (col.CombineMode != MidaVexCombineMode.None)
+                if (col.CombineMode == MidaVexCombineMode.Sum)
                 {
                     double val = 0;
                     if (row[col.GlobalName] == DBNull.Value)
