@@ -90,11 +90,11 @@ namespace BriteZa.Tools
                 {
                     resourceID = productID.Substring(0, 19) + "-A102-" + productID.Substring(25, 13);
                 }
-                if (subKeys.Contains(languageID) && installedLanguages.Contains(languageID) == false)
+                if (subKeys.Contains(languageID, StringComparer.OrdinalIgnoreCase) && installedLanguages.Contains(languageID) == false)
                 {
                     installedLanguages.Add(languageID);
                 }
-                if (subKeys.Contains(resourceID) && installedResources.Contains(resourceID) == false)
+                if (subKeys.Contains(resourceID, StringComparer.OrdinalIgnoreCase) && installedResources.Contains(resourceID) == false)
                 {
                     installedResources.Add(resourceID);
                 }

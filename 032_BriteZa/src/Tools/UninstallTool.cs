@@ -378,7 +378,7 @@ namespace BriteZa.Tools
 
             // A language pack that is not registered, or whose DisplayVersion has a different
             // major version, is skipped and counts as success.
-            if (GetRegSubKeysByPath("HKLM", uninstallRegPath, true).Contains(productGuid))
+            if (GetRegSubKeysByPath("HKLM", uninstallRegPath, true).Contains(productGuid, StringComparer.OrdinalIgnoreCase))
             {
                 string uninstallLcidRegPath = Path.Combine(uninstallRegPath, productGuid);
                 string uninstallVersion = GetRegByPath("HKLM", uninstallLcidRegPath, "DisplayVersion", true);
