@@ -8,6 +8,14 @@ namespace EvnoTec.ZaldeLix.LivePreview
     /// </summary>
     public class LivePreviewBindings : DependencyObject
     {
+        #region Private Fields
+        /// <summary>
+        /// Identity alone marks this object; compare with it by reference, since it has no other
+        /// content.
+        /// </summary>
+        public static readonly object mEndPreview = new object(); 
+        #endregion
+
         #region Public Fields
 
         /// <summary>
@@ -248,13 +256,6 @@ namespace EvnoTec.ZaldeLix.LivePreview
         }
         #endregion
 
-        #endregion
-        #region Private Fields
-        /// <summary>
-        /// Identity alone marks this object; compare with it by reference, since it has no other
-        /// content.
-        /// </summary>
-        public static readonly object mEndPreview = new object(); 
         #endregion
 
     }

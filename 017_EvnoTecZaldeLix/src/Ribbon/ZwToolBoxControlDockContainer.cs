@@ -14,13 +14,13 @@ namespace EvnoTec.ZaldeLix.Ribbon
         /// <summary>
         /// DependencyProperty
         /// </summary>
-        public static readonly DependencyProperty ToolboxControlProperty = DependencyProperty.Register("ToolboxControl", typeof(ToolboxControl), typeof(ZwToolBoxControlDockContainer), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ToolboxControlProperty = DependencyProperty.Register("ToolboxControl", typeof(RibbonControl), typeof(ZwToolBoxControlDockContainer), new UIPropertyMetadata(null));
 
         internal ZwToolBoxPaletteSet ToolBoxPaletteSet { get; set; }
 
         public RibbonControl ToolboxControl
         {
-            get { return (ToolboxControl)GetValue(ToolboxControlProperty); }
+            get { return (RibbonControl)GetValue(ToolboxControlProperty); }
             set { SetValue(ToolboxControlProperty, value); }
         }
 

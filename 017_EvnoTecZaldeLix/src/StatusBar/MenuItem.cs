@@ -12,7 +12,7 @@ namespace EvnoTec.ZaldeLix.StatusBar
         /// <summary>
         /// Identifies the CheckedImage dependency property.
         /// </summary>
-        public static readonly DependencyProperty CheckedImageProperty = DependencyProperty.Register("CheckedImage", typeof(ImageSource), typeof(StatusBarItem), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty CheckedImageProperty = DependencyProperty.Register("CheckedImage", typeof(ImageSource), typeof(MenuItem), new UIPropertyMetadata(null));
 
         /// <summary>
         /// Identifies the IsChecked dependency property.

@@ -8,7 +8,7 @@ using EvnoTec.ZaldeLix.EditorInput;
 using EvnoTec.ZaldeLix.DatabaseServices;
 using System.Diagnostics.CodeAnalysis;
 using EvnoTec.ZaldeLix.Geometry;
-using Evnotec.ZaldeLix;
+using EvnoTec.ZaldeLix;
 using EvnoTec.ZaldeLix.Base;
 using EvnoTec.ZaldeLix.Windows.Auth;
 using EvnoTec.ZaldeLix.Windows.Features;

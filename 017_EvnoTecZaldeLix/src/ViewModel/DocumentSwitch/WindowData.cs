@@ -8,7 +8,7 @@ using EvnoTec.ZaldeLix.Windows;
 using EvnoTec.ZaldeLix.Windows.Features;
 using EvnoTec.ZaldeLix.Colors.ColorData;
 using EvnoTec.ZaldeLix.Internal;
-using Evnotec.ZaldeLix;
+using EvnoTec.ZaldeLix;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using EvnoTec.ZaldeLix.UserControls;
@@ -28,7 +28,7 @@ namespace EvnoTec.ZaldeLix.ViewModel.DocumentSwitch
             DependencyProperty.Register("IsCloudFile", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
 
         public static readonly DependencyProperty IsSaveAllowedProperty =
-            DependencyProperty.Register("IsSaveAllowed", typeof(bool), typeof(FileTabsData), new PropertyMetadata(false));
+            DependencyProperty.Register("IsSaveAllowed", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
 
         /// <summary>
         /// A plain field with INotifyPropertyChanged rather than a dependency property. Listeners
@@ -110,7 +110,7 @@ namespace EvnoTec.ZaldeLix.ViewModel.DocumentSwitch
         #region visual domain
 
         public static readonly DependencyProperty IsFileBasedProperty =
-            DependencyProperty.Register("IsFileBasedProperty", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
+            DependencyProperty.Register("IsFileBased", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
 
         public bool IsFileBased
         {
@@ -121,7 +121,7 @@ namespace EvnoTec.ZaldeLix.ViewModel.DocumentSwitch
         public abstract bool HasThumbnail { get; }
 
         public static readonly DependencyProperty HasTooltipProperty =
-            DependencyProperty.Register("HasTooltipProperty", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
+            DependencyProperty.Register("HasTooltip", typeof(bool), typeof(WindowData), new PropertyMetadata(false));
 
         public bool HasTooltip
         {
