@@ -72,7 +72,7 @@ namespace EvviBex
 
             if (string.IsNullOrEmpty(szCurInstall) ||
                 !Directory.Exists(szCurInstall) ||
-                !File.Exists(szCurInstall + "\\zaldelix.exe")) {
+                !File.Exists(szCurInstall + Path.DirectorySeparatorChar + "zaldelix.exe")) {
                 ZaldeLixMigrateContext.BasicProductInfo bpi = distributor.MigrateContext.GetProductInfo(distributor.Version, distributor.Language);
 
                 if (bpi != null) {
@@ -477,7 +477,7 @@ namespace EvviBex
             if (string.IsNullOrEmpty(szLastName)) {
                 return null;
             }
-            return replace.Trim(new char[] { '\\' }) + "\\" + szLastName;
+            return replace.Trim(new char[] { '\\' }) + Path.DirectorySeparatorChar + szLastName;
         }
 
         public static string GetSourceFileLocation(ZwAppConfigZipFileDistributorBase distributor, string entry)
@@ -502,7 +502,7 @@ namespace EvviBex
                 }                
             }
             entry = entry.Replace(":\\", "\\");
-            return distributor.TempPath.Trim(new char[] { '\\' }) + "\\" + entry;
+            return distributor.TempPath.Trim(new char[] { '\\' }) + Path.DirectorySeparatorChar + entry;
         }
 
         public static void DistributeFiles(ZwAppConfigZipFileDistributorBase distributor, 
@@ -603,7 +603,7 @@ namespace EvviBex
                     string szResultPath;
                     if (bIsFileName)
                     {
-                        szResultPath = szPath + "\\" + file;
+                        szResultPath = szPath + Path.DirectorySeparatorChar + file;
                     }
                     else
                     {

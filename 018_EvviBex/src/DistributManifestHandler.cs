@@ -6,12 +6,10 @@ using System.Text;
 using WelroVex; 
 using WelroVex.Distributor;
 using WelroVex.ManifestHandlers;
-using WelroVex.MigrateManifastReader;
 using ZwXML;
 using ZwXMLWin; 
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
-using ZwWinBase.WinEnv;
 
 
 namespace EvviBex

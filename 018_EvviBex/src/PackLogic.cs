@@ -84,7 +84,7 @@ namespace EvviBex
             // The install folder counts only if it exists and holds zaldelix.exe. Otherwise packing
             // stops with the product's display name, or "ZALDELIX" when no product info is found.
             if (string.IsNullOrEmpty(zaldelixPath) == true || Directory.Exists(zaldelixPath) == false
-                || File.Exists(zaldelixPath + @"\zaldelix.exe") == false)
+                || File.Exists(zaldelixPath + Path.DirectorySeparatorChar + "zaldelix.exe") == false)
             {
                 ZaldeLixMigrateContext.BasicProductInfo basicInfo = packer.MigrateContext.GetProductInfo(packer.Version, packer.Language);
                 if (basicInfo == null)

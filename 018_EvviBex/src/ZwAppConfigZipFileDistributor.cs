@@ -1,7 +1,6 @@
 using WelroVex;
 using WelroVex.Distributor;
 
-using ZwWinBase.WinEnv;
 
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;

@@ -80,9 +80,9 @@ namespace ValvoVo
                 if (string.IsNullOrEmpty(strExeFile))
                     return;
 
-                // The bare file name after the last backslash becomes the Run value name, so each
+                // The bare file name after the last separator becomes the Run value name, so each
                 // executable name owns one entry.
-                string strRunFile = strExeFile.Substring(strExeFile.LastIndexOf("\\") + 1);
+                string strRunFile = strExeFile.Substring(strExeFile.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                 if (string.IsNullOrEmpty(strRunFile))
                     return;
 
@@ -175,7 +175,8 @@ namespace ValvoVo
         {
             // For product ZALDELIX, an empty version and language en, the result is
             // \CustomSettings\ZALDELIX\\en\CSSyncPack.lorvatec.
-            return @"\CustomSettings\" + ProductName + @"\" + YearVersion + @"\" + LanguageDesc + @"\CSSyncPack.lorvatec";
+            char sep = Path.DirectorySeparatorChar;
+            return sep + "CustomSettings" + sep + ProductName + sep + YearVersion + sep + LanguageDesc + sep + "CSSyncPack.lorvatec";
         }
         #endregion
 
@@ -197,7 +198,7 @@ namespace ValvoVo
                     if (string.IsNullOrEmpty(zcSyncUIPath))
                         throw new System.Exception(string.Format("Wrong parameter - missing {0} path", sMigratorFileName));
 
-                    int pos = zcSyncUIPath.LastIndexOf('\\');
+                    int pos = zcSyncUIPath.LastIndexOf(Path.DirectorySeparatorChar);
                     if (pos <= 1)
                         throw new System.InvalidOperationException(string.Format("Wrong parameter - missing {0} path", sMigratorFileName));
 

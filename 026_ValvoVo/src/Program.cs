@@ -53,9 +53,9 @@ namespace ValvoVo
                 return false;
 
             // Only args[0] is read, because the Run entry passes every option inside one pair of
-            // quotes. For example "/language en /path D:\Sync" splits into "", "language en " and
-            // "path D:\Sync".
-            string[] strParams = strParamString.Split('/');
+            // quotes. It splits at each '/' that starts an option name, so "/language en /path D:\Sync"
+            // gives "", "language en" and "path D:\Sync", and a value may hold '/'.
+            string[] strParams = System.Text.RegularExpressions.Regex.Split(strParamString, @"(?:^|\s)/(?=\w+ )");
             foreach (string strP in strParams)
             {
                 if (string.IsNullOrEmpty(strP))

@@ -4,8 +4,6 @@ using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
-using MenuMigratorLib;
-using PluginMigratorLib;
 
 namespace WelroVex.ManifestHandlers
 {
