@@ -113,7 +113,17 @@ namespace EvnoTec.Windows
   public class RibbonCommandItem : RibbonItem
   {
     public bool IsCheckable { get => Get<bool>("IsCheckable"); set => Set("IsCheckable", value); }
-    public bool IsChecked { get => Get<bool>("IsChecked"); set => Set("IsChecked", value); }
+    public bool IsChecked
+    {
+      get => Get<bool>("IsChecked");
+      set
+      {
+        if (IsChecked == value) return;
+        Set("IsChecked", value);
+        OnIsCheckedChanged();
+      }
+    }
+    protected virtual void OnIsCheckedChanged() { }
     public ICommand CommandHandler { get => Get<ICommand>("CommandHandler"); set => Set("CommandHandler", value); }
     public object CommandParameter { get => Get<object>("CommandParameter"); set => Set("CommandParameter", value); }
     public bool IsActive { get => Get<bool>("IsActive"); set => Set("IsActive", value); }
@@ -130,16 +140,7 @@ namespace EvnoTec.Windows
 
   public class RibbonToggleButton : RibbonButton
   {
-    public new bool IsChecked
-    {
-      get => base.IsChecked;
-      set
-      {
-        if (base.IsChecked == value) return;
-        base.IsChecked = value;
-        CheckStateChanged?.Invoke(this, EventArgs.Empty);
-      }
-    }
+    protected override void OnIsCheckedChanged() => CheckStateChanged?.Invoke(this, EventArgs.Empty);
     public bool? CheckState { get => IsChecked; set => IsChecked = value == true; }
     public event EventHandler CheckStateChanged;
     internal RibbonCommandItemBindings Bindings { get; private set; }
