@@ -1,5 +1,6 @@
 using DevComponents.DotNetBar;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -498,6 +499,63 @@ namespace QualeVio
         private void XmlGroupNumeric_ValueChanged(object sender, EventArgs e)
         {
             _XmlNode.Attributes[_AttriName].Value = _Num.Value.ToString();
+        }
+    }
+}
+
+namespace QualeVio
+{
+    /// <summary>
+    /// Turns a group of the meta XML into its controls. Each child element of the group is one
+    /// setting, its "type" attribute choosing the control and its "name" the caption:
+    /// enable (switches the group on and off, as the group's output "value"), number (a numeric
+    /// attribute of the group's output node, named as the element), check, edit, option (one of
+    /// its item children), csvmap (attributes listed in "csvmap"), file (a file chosen by
+    /// "filter") and par (a text attribute of the group's output node, named as the element).
+    /// The output XML has the meta XML's shape, the values in its attributes.
+    /// </summary>
+    public static class ConvertNodeToControl
+    {
+        public static string _DwgTemplatePath = "";
+        public static string _ProjectPath = "";
+        public static string _PathLimit = "";
+        public static XmlHelper _InXmlHelper;
+        public static XmlHelper _OutXmlHelper;
+
+        /// <summary>
+        /// The output node at the place of a meta node.
+        /// </summary>
+        static XmlNode OutNode(XmlNode _In)
+        {
+            return _OutXmlHelper.GetXmlNodeByXpath(XmlHelper.GetXmlNodePath(_In));
+        }
+
+        /// <summary>
+        /// The controls of one group, the group box first; pt is where the group is placed.
+        /// </summary>
+        public static List<Control> ConvertNode(XmlNode _Xn, ref Point pt)
+        {
+            XmlGroupBox group = new XmlGroupBox(_Xn, pt, XmlHelper.GetAttributeValue(_Xn, "name"));
+            group._OutXmlNode = OutNode(_Xn);
+            for (XmlNode child = _Xn.FirstChild; child != null; child = child.NextSibling)
+            {
+                if (XmlHelper.CheckNodeIsInValid(child))
+                {
+                    continue;
+                }
+                switch (XmlHelper.GetAttributeValue(child, "type"))
+                {
+                    case "enable": group.CreateEnableCheckBox(child); break;
+                    case "number": group.CreateGroupNumericBox(child); break;
+                    case "check": group.CreateNormalCheckBox(child, OutNode(child)); break;
+                    case "edit": group.CreateXmlEdit(OutNode(child)); break;
+                    case "option": group.CreateOptionBox(child); break;
+                    case "csvmap": group.CreateCsvmap(child, XmlHelper.GetAttributeValue(child, "csvmap")); break;
+                    case "file": group.CreateAbsSelectFileControl(child, XmlHelper.GetAttributeValue(child, "filter")); break;
+                    case "par": group.CreateParBox(child); break;
+                }
+            }
+            return new List<Control> { group };
         }
     }
 }

@@ -127,7 +127,7 @@ namespace QualeVio
 
         private void InitialInOutXml()
         {
-            var args = Environment.GetCommandLineArgs();
+            var args = Program.Args;
             // The host passes one argument of pipe-separated fields: input meta XML, output XML,
             // caption, project path, path limit and an optional drawing template path.
             string[] infos = args[1].Split('|');

@@ -23,12 +23,16 @@ static class ChildRun
             "class Driver { [System.STAThread] static void Main() { var call = System.Environment.GetEnvironmentVariable(\"DRIVER_CALL\").Split('|');"
             + " System.Reflection.Assembly.LoadFrom(call[0]).GetType(call[1]).GetMethod(call[2]).Invoke(null, null); } }");
         Assert.Empty(compiled.Errors);
+        // The test assembly's binding redirects hold for the code it runs in the child too
+        if (File.Exists(type.Assembly.Location + ".config")) File.Copy(type.Assembly.Location + ".config", exe + ".config", true);
         var start = new ProcessStartInfo("mono", "--debug \"" + exe + "\"" + string.Concat(args.Select(a => " \"" + a + "\"")))
         {
             UseShellExecute = false,
             RedirectStandardError = true
         };
         start.EnvironmentVariables["DRIVER_CALL"] = type.Assembly.Location + "|" + type.FullName + "|" + method;
+        // Assemblies that are loaded by name are found beside the test assembly
+        start.EnvironmentVariables["MONO_PATH"] = Path.GetDirectoryName(type.Assembly.Location);
         using (var child = Process.Start(start))
         {
             string errors = child.StandardError.ReadToEnd();

@@ -481,7 +481,7 @@ namespace QualeVio.DWG
 
                 // The GS module file is loaded from the executable's folder by this exact name, so
                 // the shipped file must match.
-                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.GetDirectoryName(Application.ExecutablePath) + "\\WinGDI_3.03_9.txv", false, true) as GsModule)
+                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "WinGDI_3.03_9.txv"), false, true) as GsModule)
                 {
                     using (Device dev = module.CreateDevice())
                     {
@@ -565,7 +565,7 @@ namespace QualeVio.DWG
         {
             TextDatabase = new Database(false, false);
 
-            string str = Path.GetDirectoryName(Application.ExecutablePath) + "\\text.dwg";
+            string str = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "text.dwg");
 
             // Opened for write with no sharing, because ApplyStyle changes this sample database in
             // memory.
@@ -640,7 +640,7 @@ namespace QualeVio.DWG
             try
             {
                 TextGraphics = Graphics.FromHwnd(TextStyleArea.Handle);
-                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.GetDirectoryName(Application.ExecutablePath) + "\\WinGDI_3.03_9.txv", false, true) as GsModule)
+                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "WinGDI_3.03_9.txv"), false, true) as GsModule)
                 {
                     using (Device dev = module.CreateDevice())
                     {
@@ -680,7 +680,7 @@ namespace QualeVio.DWG
         private void InitialDimStyleDatabase()
         {
             DimDatabase = new Database(false, false);
-            string str = Path.GetDirectoryName(Application.ExecutablePath) + "\\Dim.dwg";
+            string str = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Dim.dwg");
             // Opened for write with no sharing, for the same reason as the text sample.
             DimDatabase.ReadDwgFile(str, FileOpenMode.OpenForReadAndWriteNoShare, false, "");
 
@@ -747,7 +747,7 @@ namespace QualeVio.DWG
             {
                 DimGraphics = Graphics.FromHwnd(DimStyleArea.Handle);
 
-                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.GetDirectoryName(Application.ExecutablePath) + "\\WinGDI_3.03_9.txv", false, true) as GsModule)
+                using (GsModule module = SystemObjects.DynamicLinker.LoadModule(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "WinGDI_3.03_9.txv"), false, true) as GsModule)
                 {
                     using (Device dev = module.CreateDevice())
                     {
