@@ -83,7 +83,7 @@ namespace Ralbezo.DeviceUtility
         }
         public override char PathSeparator
         {
-            get { return Path.DirectorySeparatorChar; }
+            get { return System.IO.Path.DirectorySeparatorChar; }
         }
         public override long AvailableSpace
         {

@@ -34,7 +34,7 @@ namespace ZwRalbezoContract
                     // Trimming the trailing backslash avoids a doubled separator before the file
                     // name is appended.
                     dllLocation = Path.GetDirectoryName(dllLocation).Trim(new char[] {'\\'});
-                    dllLocation += "\\ZwRalbezoConfiger.dll";
+                    dllLocation += Path.DirectorySeparatorChar + "ZwRalbezoConfiger.dll";
 
                     if (!File.Exists(dllLocation))
                     {

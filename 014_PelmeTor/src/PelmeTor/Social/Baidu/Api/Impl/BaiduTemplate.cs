@@ -231,7 +231,7 @@ namespace PelmeTor.Social.Baidu.Api.Impl
             // anything else overwrites.
             parameters.Add(BaiduUtility.s_sOnDup, OverwriteOption.Rename == overwrite ? "newcopy" : "overwrite");
             IDictionary<string, object> args = new Dictionary<string, object>();
-            args.Add("file", new FileStreamResource(fs));
+            args.Add("file", new CommonStreamResource(fs));
             return RestTemplate.PostForObjectAsync<JsonObject>(BuildUri(BaiduUtility.s_sScopeFile, parameters ,OperationType.Upload), args);
         }
 
