@@ -217,7 +217,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Commands
 
             DataExtractionViewModel viewModel = dlg.DataContext as DataExtractionViewModel;
             var outputSettings = viewModel.ExtractionSettings.OutputSettings;
-            if (outputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.OutputTable))
+            if (outputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.Table))
             {
                 TableInsertUtilities.InsertTableFromReport(viewModel.ExtractionSettings, false);
             }

@@ -133,7 +133,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
         {
             try
             {
-                if (!_settings.OutputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.Export))
+                if (!_settings.OutputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.File))
                     return PromptStatus.OK;
 
                 var file = _settings.OutputSettings.FileName;

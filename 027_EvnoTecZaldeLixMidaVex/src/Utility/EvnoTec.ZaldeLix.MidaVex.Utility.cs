@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using ElmeRia.Properties;
-using MidaVexExportFileUtils;
+using static EvnoTec.ZaldeLix.MidaVex.MidaVexExportFileUtils;
 using EvnoTec.ZaldeLix.ApplicationServices;
 using EvnoTec.ZaldeLix.DatabaseServices;
 using EvnoTec.ZaldeLix.EditorInput;
@@ -626,13 +626,13 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
             switch (ext)
             {
                 case ".xlsx":
-                    return FileType.Xlsx;
+                    return FileType.xlsx;
                 case ".csv":
-                    return FileType.Csv;
+                    return FileType.csv;
                 case ".txt":
-                    return FileType.Txt;
+                    return FileType.txt;
                 default:
-                    return FileType.Unknown;
+                    return FileType.none;
             }
         }
 

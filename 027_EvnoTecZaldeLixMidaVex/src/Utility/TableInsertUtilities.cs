@@ -396,7 +396,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
                 }
 
                 // Table Style
-                zcTable.MergeCells(CellRange.Create(null, 0, 0, 0, zcTable.Columns.Count - 1));
+                zcTable.MergeCells(CellRange.Create(zcTable, 0, 0, 0, zcTable.Columns.Count - 1));
                 zcTable.SetCellStyle(0, -1, settings.OutputSettings.TitleCellStyle);
                 // Without a title setting, the title cell keeps its default text.
                 if (!string.IsNullOrEmpty(settings.OutputSettings.TableTitle))
@@ -503,7 +503,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
                     }
                     else
                     {
-                        bInsert = MessageBoxResult.Yes == LocalizedMessageBox.Show(EvnoTec.ZaldeLix.ApplicationServices.Core.Application.MainWindow.Handle, ElmeRiaRes.IDS_ZALDELIX_CHOOSEOUTPUT_PROMPT_EXCEED_2000, ElmeRiaRes.IDS_ZALDELIX_APP_NAME, MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        bInsert = ConfirmLargeTableInWindow();
                     }
                     if (!bInsert)
                     {
@@ -525,6 +525,13 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
         /// <param name="db"></param>
         /// <param name="tableStyleName"></param>
         /// <returns></returns>
+        // The window's question stands in a method of its own, so that the command line's path, which never
+        // asks it, runs where the WPF assemblies are missing (Mono).
+        private static bool ConfirmLargeTableInWindow()
+        {
+            return MessageBoxResult.Yes == LocalizedMessageBox.Show(EvnoTec.ZaldeLix.ApplicationServices.Core.Application.MainWindow.Handle, ElmeRiaRes.IDS_ZALDELIX_CHOOSEOUTPUT_PROMPT_EXCEED_2000, ElmeRiaRes.IDS_ZALDELIX_APP_NAME, MessageBoxButton.YesNo, MessageBoxImage.Question);
+        }
+
         public static ObjectId GetTableStyle(Database db, string tableStyleName)
         {
             ObjectId styleId = ObjectId.Null;

@@ -97,7 +97,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels
             // A new extraction starts at the begin step. Any other purpose loads the given zext
             // file and opens at the data source step, with back navigation to the begin step
             // blocked.
-            if (param.Purpose == CreateWindowParams.PurposeType.Create)
+            if (param.Purpose == CreateWindowParams.CreatePurpose.CreateNewExtraction)
             {
                 _skipBeginStep = false;
                 SelectedStep = Steps.First();
@@ -622,7 +622,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels
                 // The export type comes from the file path. An unknown type is rejected with the
                 // same invalid-path message.
                 var fileType = CommonUtilities.GetExternalFileExtType(chooseOutputStep.OutputFilePath);
-                if (((fileType == MidaVexExportFileUtils.FileType.Unknown) || !CommonUtilities.IsValidFilePath(chooseOutputStep.OutputFilePath)))
+                if (((fileType == MidaVexExportFileUtils.FileType.none) || !CommonUtilities.IsValidFilePath(chooseOutputStep.OutputFilePath)))
                 {
                     MessageDialogService.ShowOk(
                         string.Format(strErrOutputFilePath, chooseOutputStep.OutputFilePath),
@@ -673,7 +673,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels
 
                 // More than 255 columns going to Excel only raises a warning; answering yes
                 // exports anyway.
-                if (fileType == MidaVexExportFileUtils.FileType.Excel && _extractionSettings.Report.ResultTable.Columns.Count > 255)
+                if (fileType == MidaVexExportFileUtils.FileType.xlsx && _extractionSettings.Report.ResultTable.Columns.Count > 255)
                 {
                     if (!MessageDialogService.ShowYesNo(
                             ElmeRia.Properties.ElmeRiaRes.IDS_ZALDELIX_CHOOSEOUTPUT_XLSX_COLUMNS_EXCEED_255_CONTENT,

@@ -146,7 +146,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Views
             }
             // Access and IO errors on the external file mark the save as failed and stop. Any
             // other error is only reported, and the wizard still completes.
-            if (e.ExtractionSettings?.OutputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.OutputToExternalFiles) == true)
+            if (e.ExtractionSettings?.OutputSettings.OutputFlags.HasFlag(MidaVexOutputFlags.File) == true)
             {
                 try
                 {
@@ -324,17 +324,17 @@ namespace EvnoTec.ZaldeLix.MidaVex.Views
                     if (extractionSettings.IsFromZex && 
                         !extractionSettings.LegacyExtractionSettings.SelectedTypeCategories.Contains(Properties.ElmeRiaRes.IDS_ZALDELIX_SELECTOBJECTS_TYPE_BLOCK))
                     {
-                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.NamedOption;
+                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.Block;
                     }
                     if (extractionSettings.IsFromZex &&
                         !extractionSettings.LegacyExtractionSettings.SelectedTypeCategories.Contains(Properties.ElmeRiaRes.IDS_ZALDELIX_SELECTOBJECTS_TYPE_IFC))
                     {
-                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.IfcOption;
+                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.IfcBlock;
                     }
                     if (extractionSettings.IsFromZex &&
                         !extractionSettings.LegacyExtractionSettings.SelectedTypeCategories.Contains(Properties.ElmeRiaRes.IDS_ZALDELIX_SELECTOBJECTS_TYPE_NONBLOCK))
                     {
-                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.NonBlockObjects;
+                        extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.NonBlock;
                     }
                     if (extractionSettings.IsFromZex)
                     {

@@ -64,10 +64,25 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
 
         public DataLinkOption DataLinkOption { get; set; }
 
-        /// <summary>The file that the link reads: its connection string.</summary>
-        public string[] GetSourceFiles(DataLinkGetSourceContext context)
+        /// <summary>
+        /// Refreshes the link between its source and the tables that use it. The host does this through the data
+        /// adapter registered for DataAdapterId; the stand-in has no adapters, so it only records the update.
+        /// </summary>
+        public void Update(UpdateDirection direction, UpdateOption option)
         {
-            return string.IsNullOrEmpty(ConnectionString) ? new string[0] : new[] { ConnectionString };
+            LastUpdate = direction;
+        }
+
+        /// <summary>The direction of the last Update (0 before any).</summary>
+        public UpdateDirection LastUpdate { get; private set; }
+
+        /// <summary>The file that the link reads: its connection string.</summary>
+        public System.Collections.Specialized.StringCollection GetSourceFiles(DataLinkGetSourceContext context)
+        {
+            var files = new System.Collections.Specialized.StringCollection();
+            if (!string.IsNullOrEmpty(ConnectionString))
+                files.Add(ConnectionString);
+            return files;
         }
     }
 

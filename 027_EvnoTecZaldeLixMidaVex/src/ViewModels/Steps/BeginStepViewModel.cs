@@ -169,7 +169,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
 
             settings.DrawingList.CurrentFile = currentFile;
             settings.SelectedObjects.Clear();
-            settings.ExtractFlags = ExtractFlags.XrefSupport;
+            settings.ExtractFlags = ExtractFlags.Xref;
 
             if (selectSet.Length != 0)
             {

@@ -387,31 +387,31 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             var flags = ExtractFlags.None;
             if (ExtractFromBlocks)
             {
-                flags |= ExtractFlags.BlockReferences;
+                flags |= ExtractFlags.Nested;
             }
             if (ExtractFromExternalReferences)
             {
-                flags |= ExtractFlags.ExternalReferences;
+                flags |= ExtractFlags.Xref;
             }
             if (IncludeExternalReferencesInBlockCount)
             {
-                flags |= ExtractFlags.IncludeXRefsCount;
+                flags |= ExtractFlags.XrefDependent;
             }
-            if (ExtractionScope == ExtractionScope.AllDrawingObjects)
+            if (ExtractionScope == ExtractionScope.ModelSpaceObjects)
             {
-                flags |= ExtractFlags.AllDrawingObjects;
+                flags |= ExtractFlags.ModelSpaceOnly;
             }
             return flags;
         }
 
         private void SetExtractFlags(ExtractFlags flags)
         {
-            ExtractFromBlocks = flags.HasFlag(ExtractFlags.BlockReferences);
-            ExtractFromExternalReferences = flags.HasFlag(ExtractFlags.ExternalReferences);
-            IncludeExternalReferencesInBlockCount = flags.HasFlag(ExtractFlags.IncludeXRefsCount);
-            ExtractionScope = flags.HasFlag(ExtractFlags.AllDrawingObjects)
-                ? ExtractionScope.AllDrawingObjects
-                : ExtractionScope.DefaultLayout;
+            ExtractFromBlocks = flags.HasFlag(ExtractFlags.Nested);
+            ExtractFromExternalReferences = flags.HasFlag(ExtractFlags.Xref);
+            IncludeExternalReferencesInBlockCount = flags.HasFlag(ExtractFlags.XrefDependent);
+            ExtractionScope = flags.HasFlag(ExtractFlags.ModelSpaceOnly)
+                ? ExtractionScope.ModelSpaceObjects
+                : ExtractionScope.AllDrawingObjects;
         }
 
         //更新資料分別保存在視圖資料結構和資料提取物件
@@ -478,9 +478,9 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
                     // The display option follows IncludeCurrentDrawing only in drawing collection
                     // mode; the object selection branch returns before reaching this.
                     if (IncludeCurrentDrawing)
-                        _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.DisplayDataTable;
+                        _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.IncludeCurrentDrawing;
                     else
-                        _extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.DisplayDataTable;
+                        _extractionSettings.WizardSettings.DisplayOptions &= ~MidaVexDisplayOptions.IncludeCurrentDrawing;
                     return;
                 }
             }

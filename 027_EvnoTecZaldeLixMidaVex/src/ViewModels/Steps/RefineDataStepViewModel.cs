@@ -250,7 +250,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             get
             {
                 int index = _dxReport.IndexOf(_contextColumnId);
-                _isSeparateCombineMode = (_dxReport[index].CombineMode == MidaVexCombineMode.zcCombine_Separate);
+                _isSeparateCombineMode = (_dxReport[index].CombineMode == MidaVexCombineMode.Separate);
                 return _isSeparateCombineMode;
             }
             set
@@ -292,7 +292,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             {
                 return;
             }
-            setContextColCombineMode(MidaVexCombineMode.zcCombine_Separate);
+            setContextColCombineMode(MidaVexCombineMode.Separate);
         }
         public void OnClickSumCombineMode()
         {
@@ -300,7 +300,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             {
                 return;
             }
-            setContextColCombineMode(MidaVexCombineMode.zcCombine_Sum);
+            setContextColCombineMode(MidaVexCombineMode.Sum);
         }
 
         public IEnumerable<ColumnVisibilityOption> HiddenColumnMenuItems =>
@@ -441,7 +441,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
                     return false;
                 }
                 int index = _dxReport.IndexOf(_contextColumnId);
-                if (_dxReport[index].SubTotalMode != MidaVexSubTotalMode.zcSubTotal_None)
+                if (_dxReport[index].SubTotalMode != MidaVexSubTotalMode.None)
                 {
                     return false;
                 }
@@ -458,7 +458,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
                     return false;
                 }
                 int index = _dxReport.IndexOf(_contextColumnId);
-                return (MidaVexSubTotalMode.zcSubTotal_None != _dxReport[index].SubTotalMode);
+                return (MidaVexSubTotalMode.None != _dxReport[index].SubTotalMode);
             }
         }
         public bool HasFooter
@@ -534,7 +534,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             {
                 if (_dxReport.IsNumericColumn(i))
                 {
-                    _dxReport.AddFooter(i, MidaVexSubTotalMode.zcSubTotal_Sum);
+                    _dxReport.AddFooter(i, MidaVexSubTotalMode.Sum);
                 }
             }
             if (bSubRow)

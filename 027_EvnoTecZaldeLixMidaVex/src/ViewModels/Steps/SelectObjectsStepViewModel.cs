@@ -278,14 +278,14 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
         {
             // The backing fields are set directly, so no per-flag change event or refresh fires
             // here; SyncShowAllTypesFlag then derives ShowAllTypes from the three values.
-            _showCommonBlocks = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.Blocks);
-            _showIfcBlocks = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.IfcBlocks);
+            _showCommonBlocks = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.Block);
+            _showIfcBlocks = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.IfcBlock);
             _showNonBlocks =
-                _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.NonBlockObjects);
+                _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.NonBlock);
             SyncShowAllTypesFlag();
             _onlyBlocksWithAttributes =
-                _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.BlocksWithAttributes);
-            _onlyShowInUseObjects = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.InUseObjects);
+                _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.BlockWithAttributeOnly);
+            _onlyShowInUseObjects = _extractionSettings.WizardSettings.DisplayOptions.HasFlag(MidaVexDisplayOptions.DisplayUsedTypesOnly);
         }
 
         private void InitializeObjects()
@@ -321,7 +321,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
                     if (type is MidaVexIfcTypeDef)
                         objectType = SelectableObjectItem.Type.IfcBlock;
                     else if (type is MidaVexBlockReferenceTypeDef)
-                        objectType = SelectableObjectItem.Type.CommonBlock;
+                        objectType = SelectableObjectItem.Type.NormalBlock;
                     // Only ordinary block definitions report attributes; IFC and non-block types
                     // are always treated as having none.
                     bool hasAttr = type is MidaVexBlockReferenceTypeDef blockTypeDef ? blockTypeDef.HasAttribute : false;
@@ -343,15 +343,15 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
             // Rebuilt from scratch so an option turned off does not keep its old bit.
             _extractionSettings.WizardSettings.DisplayOptions = MidaVexDisplayOptions.None;
             if (_showCommonBlocks)
-                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.Blocks;
+                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.Block;
             if (_showIfcBlocks)
-                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.IfcBlocks;
+                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.IfcBlock;
             if (_showNonBlocks)
-                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.NonBlockObjects;
+                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.NonBlock;
             if (_onlyBlocksWithAttributes)
-                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.BlocksWithAttributes;
+                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.BlockWithAttributeOnly;
             if (_onlyShowInUseObjects)
-                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.InUseObjects;
+                _extractionSettings.WizardSettings.DisplayOptions |= MidaVexDisplayOptions.DisplayUsedTypesOnly;
 
             // Both collections are cleared and refilled from the current items, so types no longer
             // listed are dropped.

@@ -265,11 +265,11 @@ namespace EvnoTec.ZaldeLix.MidaVex.Views.Dialogs
             Style firstColumnCellStyle = PreviewDataGrid.TryFindResource("RefineFirstColumnCellStyle") as Style ?? defaultCellStyle;
             Style cellTextStyle = PreviewDataGrid.TryFindResource("RefineCellTextStyle") as Style;
             int visibleIndex = 0;
-            foreach (var colNode in viewModel.Report)
+            foreach (MidaVexRefineDataColumn colNode in viewModel.Report)
             {
                 // Hidden nodes and nodes carrying the Identity flag get no column. visibleIndex
                 // counts only emitted columns, so "first" means first after skipping.
-                if (!colNode.IsVisible || ((int)colNode.Flags & (int)ColumnFlags.Identity) != 0)
+                if (!colNode.IsVisible || ((int)colNode.Flags & (int)MidaVexColumnFlags.InternalUse) != 0)
                 {
                     continue;
                 }

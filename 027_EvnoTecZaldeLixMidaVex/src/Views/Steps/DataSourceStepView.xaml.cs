@@ -132,7 +132,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Views.Steps
 
             // Deletion goes ahead only when the dialog returns button id 0 with a Yes result.
             // AlwaysDelete takes the checkbox state only in that case.
-            if (buttonId == 0 && result == Utility.TaskDialogWrapper.TaskDialogResult.Yes)
+            if (buttonId == 0 && result == EvnoTec.ZaldeLix.Windows.Data.TaskDialogWrapper.TaskDialogResult.Yes)
             {
                 e.IsConfirmed = true;
                 e.AlwaysDelete = isChecked;

@@ -89,7 +89,7 @@ public partial class SelectObjectsStepView : UserControl
             return;
         }
 
-        DataGridColumn nameColumn = ObjectsGrid.Columns.FirstOrDefault(column => string.Equals(column.SortMemberPath, nameof(SelectableObjectItem.ObjectName), StringComparison.Ordinal));
+        DataGridColumn nameColumn = ObjectsGrid.Columns.FirstOrDefault(column => string.Equals(column.SortMemberPath, nameof(SelectableObjectItem.DisplayName), StringComparison.Ordinal));
         if (nameColumn == null)
         {
             return;
@@ -123,7 +123,7 @@ public partial class SelectObjectsStepView : UserControl
         // lose its order.
         if (view.SortDescriptions.Count == 0)
         {
-            view.SortDescriptions.Add(new SortDescription(nameof(SelectableObjectItem.ObjectName), ListSortDirection.Ascending));
+            view.SortDescriptions.Add(new SortDescription(nameof(SelectableObjectItem.DisplayName), ListSortDirection.Ascending));
         }
 
         nameColumn.SortDirection = ListSortDirection.Ascending;

@@ -150,7 +150,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.Views.Steps
                 : ListSortDirection.Ascending;
 
             view.CustomSort = new CultureAwareStringComparer(
-                getString: (item) =>
+                keySelector: (item) =>
                 {
                     if (item == null) return null;
                     // The property is looked up by the column's SortMemberPath on every

@@ -667,7 +667,7 @@ public partial class RefineDataStepView : UserControl
         if (vm == null)
             return;
 
-        vm.setContextColFooter(MidaVexSubTotalMode.MidaVexSubTotalMode_Sum);
+        vm.setContextColFooter(MidaVexSubTotalMode.Sum);
     }
 
     private void OnClickFooterMax(object sender, RoutedEventArgs e)
@@ -676,7 +676,7 @@ public partial class RefineDataStepView : UserControl
         if (vm == null)
             return;
 
-        vm.setContextColFooter(MidaVexSubTotalMode.MidaVexSubTotalMode_Max);
+        vm.setContextColFooter(MidaVexSubTotalMode.Max);
     }
 
     private void OnClickFooterMin(object sender, RoutedEventArgs e)
@@ -685,7 +685,7 @@ public partial class RefineDataStepView : UserControl
         if (vm == null)
             return;
 
-        vm.setContextColFooter(MidaVexSubTotalMode.MidaVexSubTotalMode_ZeroIgnored_Min);
+        vm.setContextColFooter(MidaVexSubTotalMode.Min);
     }
 
     private void OnClickFooterAvg(object sender, RoutedEventArgs e)
@@ -694,7 +694,7 @@ public partial class RefineDataStepView : UserControl
         if (vm == null)
             return;
 
-        vm.setContextColFooter(MidaVexSubTotalMode.MidaVexSubTotalMode_ZeroIgnored_Avg);
+        vm.setContextColFooter(MidaVexSubTotalMode.Average);
     }
 
     private void OnClickDelFooter(object sender, RoutedEventArgs e)
@@ -1008,8 +1008,8 @@ public partial class RefineDataStepView : UserControl
             var refineCol = (MidaVexRefineDataColumn)refineDataCol;
             // Columns flagged IgnoreCol get no grid column and no id entry. colIdx counts only the
             // columns that are added.
-            if ((refineCol.Flags & MidaVexRefineDataColumnFlags.MidaVexRefineDataColumnFlags_IgnoreCol) !=
-                MidaVexRefineDataColumnFlags.MidaVexRefineDataColumnFlags_IgnoreCol)
+            if ((refineCol.Flags & MidaVexColumnFlags.InternalUse) !=
+                MidaVexColumnFlags.InternalUse)
             {
                 var col = new DataGridTextColumn
                 {

@@ -101,7 +101,7 @@ namespace EvnoTec.ZaldeLix.Windows.Data
         /// Shows the dialog; returns (HRESULT, button, radio button, verification checked). The verification box
         /// is checked by answering the button followed by "+", e.g. "6+".
         /// </summary>
-        public static Tuple<int, TaskDialogResult, int, bool> Show(TASKDIALOGCONFIG config)
+        public static (int, TaskDialogResult, int, bool) Show(TASKDIALOGCONFIG config)
         {
             var buttons = new List<KeyValuePair<int, string>>();
             int size = Marshal.SizeOf(typeof(TASKDIALOG_BUTTON));
@@ -145,7 +145,7 @@ namespace EvnoTec.ZaldeLix.Windows.Data
                     if (line == b.Key.ToString() || string.Equals(line, b.Value, StringComparison.OrdinalIgnoreCase))
                         chosen = b.Key;
             }
-            return Tuple.Create(0, (TaskDialogResult)chosen, config.nDefaultRadioButton, verified);
+            return (0, (TaskDialogResult)chosen, config.nDefaultRadioButton, verified);
         }
     }
 }
