@@ -81,9 +81,9 @@ namespace CalteNex
             if(sAddFireWallList.Length>0)
             {
                 string sPath = sINSTALLFOLDER;
-                if( @"\" != sPath.Substring(sPath.Length-1) )
+                if( Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length-1) )
                 {
-                    sPath += @"\";
+                    sPath += Path.DirectorySeparatorChar;
                 }
                 string[] sExecutableArr = sAddFireWallList.Split(new char[1]{','});
 
@@ -171,9 +171,9 @@ namespace CalteNex
             if(sRemoveFireWallList.Length>0)
             {
                 string sPath = sINSTALLFOLDER;
-                if( @"\" != sPath.Substring(sPath.Length-1) )
+                if( Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length-1) )
                 {
-                    sPath += @"\";
+                    sPath += Path.DirectorySeparatorChar;
                 }
                 string[] sExecutableArr = sRemoveFireWallList.Split(new char[1] { ',' });
 
@@ -296,11 +296,11 @@ namespace CalteNex
 
         public static void DoInitUserData(string sProductString, string sProductYearVersion, string sProductLanguage, string sInstallFolder )
         {
-            string sUserProfileLocalAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\EVNOTEC\" + sProductString + @"\" + sProductYearVersion + @"\" + sProductLanguage + @"\";
-            string sUserProfileAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\EVNOTEC\" + sProductString + @"\" + sProductYearVersion + @"\" + sProductLanguage + @"\";
+            string sUserProfileLocalAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar + "EVNOTEC" + Path.DirectorySeparatorChar + sProductString + Path.DirectorySeparatorChar + sProductYearVersion + Path.DirectorySeparatorChar + sProductLanguage + Path.DirectorySeparatorChar;
+            string sUserProfileAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + "EVNOTEC" + Path.DirectorySeparatorChar + sProductString + Path.DirectorySeparatorChar + sProductYearVersion + Path.DirectorySeparatorChar + sProductLanguage + Path.DirectorySeparatorChar;
 
-            string sPath = sInstallFolder + @"UserDataCache\";
-            string sZwFileListFilePathName = System.IO.Directory.GetParent(Environment.GetFolderPath(System.Environment.SpecialFolder.System)) + "\\Installer\\MSI27CAD.tmp\\";
+            string sPath = sInstallFolder + "UserDataCache" + Path.DirectorySeparatorChar;
+            string sZwFileListFilePathName = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), "Installer", "MSI27CAD.tmp") + Path.DirectorySeparatorChar;
             if (!System.IO.Directory.Exists(sZwFileListFilePathName))
             {
                 try
@@ -317,48 +317,48 @@ namespace CalteNex
             string sSrcDir;
             string sTagDir;
 
-            sSrcDir = sPath + sProductLanguage + @"\Template\";
-            sTagDir = sUserProfileLocalAppDataZaldelixPath+@"Template\";
+            sSrcDir = sPath + sProductLanguage + Path.DirectorySeparatorChar + "Template" + Path.DirectorySeparatorChar;
+            sTagDir = sUserProfileLocalAppDataZaldelixPath+"Template" + Path.DirectorySeparatorChar;
             CopyDirectory(sSrcDir, sTagDir, sZwFileListFilePathName, sUserProfileLocalAppDataZaldelixPath, "%LocalAppData%");
 
-            sSrcDir = sPath + @"Support\";
-            sTagDir = sUserProfileAppDataZaldelixPath+@"Support\";
+            sSrcDir = sPath + "Support" + Path.DirectorySeparatorChar;
+            sTagDir = sUserProfileAppDataZaldelixPath+"Support" + Path.DirectorySeparatorChar;
             CopyDirectory(sSrcDir, sTagDir, sZwFileListFilePathName, sUserProfileAppDataZaldelixPath, "%AppData%");
 
-            sSrcDir = sPath + sProductLanguage + @"\Support\";
+            sSrcDir = sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar;
             CopyDirectory(sSrcDir, sTagDir, sZwFileListFilePathName, sUserProfileAppDataZaldelixPath, "%AppData%");
 
-            sSrcDir = sPath + sProductLanguage + @"\Plotters\";
-            sTagDir = sUserProfileAppDataZaldelixPath + @"Plotters\";
+            sSrcDir = sPath + sProductLanguage + Path.DirectorySeparatorChar + "Plotters" + Path.DirectorySeparatorChar;
+            sTagDir = sUserProfileAppDataZaldelixPath + "Plotters" + Path.DirectorySeparatorChar;
             CopyDirectory(sSrcDir, sTagDir, sZwFileListFilePathName, sUserProfileAppDataZaldelixPath, "%AppData%");
 
-            sSrcDir = sPath + @"Printstyle\";
-            sTagDir = sUserProfileAppDataZaldelixPath + @"Printstyle\";
+            sSrcDir = sPath + "Printstyle" + Path.DirectorySeparatorChar;
+            sTagDir = sUserProfileAppDataZaldelixPath + "Printstyle" + Path.DirectorySeparatorChar;
             CopyDirectory(sSrcDir, sTagDir, sZwFileListFilePathName, sUserProfileAppDataZaldelixPath, "%AppData%");
 
-            CopyOneFile(sPath+sProductLanguage+@"\Support\ZALDELIX.CUIX", sUserProfileAppDataZaldelixPath+@"Support\ZALDELIX.CUIX", true);
-            CopyOneFile(sPath+sProductLanguage+@"\Support\ZALDELIX.mnu", sUserProfileAppDataZaldelixPath+@"Support\ZALDELIX.mnu", true);
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.menuc");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.menur");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.mns");
+            CopyOneFile(sPath+sProductLanguage+Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.CUIX", sUserProfileAppDataZaldelixPath+"Support" + Path.DirectorySeparatorChar + "ZALDELIX.CUIX", true);
+            CopyOneFile(sPath+sProductLanguage+Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.mnu", sUserProfileAppDataZaldelixPath+"Support" + Path.DirectorySeparatorChar + "ZALDELIX.mnu", true);
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menuc");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menur");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.mns");
 
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZALDELIX.menuc");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZALDELIX.menur");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZALDELIX.mns");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menuc");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menur");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.mns");
 
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.menuc");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.menur");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.mns");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADSTD.menuc");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADSTD.menur");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADSTD.mns");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menuc");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menur");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.mns");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menuc");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menur");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.mns");
 
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.menuc");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.menur");
-            DelOneFile(sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.mns");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADLT.menuc");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADLT.menur");
-            DelOneFile(sPath + sProductLanguage + @"\Support\ZWCADLT.mns");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menuc");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menur");
+            DelOneFile(sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.mns");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menuc");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menur");
+            DelOneFile(sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.mns");
         }
 
         public static void CopyDirectory(string srcDir, string tgtDir, string sZwFileListFilePathName, string sRootPath, string sRootPattern)
@@ -396,9 +396,9 @@ namespace CalteNex
                     try
                     {
                         string sTgtPath = target.FullName;
-                        if (sTgtPath.Substring(sTgtPath.Length-1) != @"\")
+                        if (sTgtPath.Substring(sTgtPath.Length-1) != Path.DirectorySeparatorChar.ToString())
                         {
-                            sTgtPath += @"\";
+                            sTgtPath += Path.DirectorySeparatorChar;
                         }
                         sTgtPath += files[i].Name;
                         if(swZwFileList!=null)
@@ -423,7 +423,7 @@ namespace CalteNex
             DirectoryInfo[] dirs = source.GetDirectories();
             for (int j = 0; j < dirs.Length; j++)
             {
-                CopyDirectory(dirs[j].FullName, target.FullName + @"\" + dirs[j].Name, sZwFileListFilePathName, sRootPath, sRootPattern);
+                CopyDirectory(dirs[j].FullName, target.FullName + Path.DirectorySeparatorChar + dirs[j].Name, sZwFileListFilePathName, sRootPath, sRootPattern);
             }
         }
 
@@ -529,38 +529,38 @@ namespace CalteNex
 
         public static void DoRemoveUserData(Session session, string sProductString, string sProductYearVersion, string sProductLanguage, string sInstallFolder)
         {
-            string sUserProfileLocalAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\EVNOTEC\" + sProductString + @"\" + sProductYearVersion + @"\" + sProductLanguage + @"\";
-            string sUserProfileAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\EVNOTEC\" + sProductString + @"\" + sProductYearVersion + @"\" + sProductLanguage + @"\";
-            string sPath = sInstallFolder + @"UserDataCache\";
-            string sZwFileListFilePathName = System.IO.Directory.GetParent(Environment.GetFolderPath(System.Environment.SpecialFolder.System)) + "\\Installer\\MSI27CAD.tmp\\";
+            string sUserProfileLocalAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar + "EVNOTEC" + Path.DirectorySeparatorChar + sProductString + Path.DirectorySeparatorChar + sProductYearVersion + Path.DirectorySeparatorChar + sProductLanguage + Path.DirectorySeparatorChar;
+            string sUserProfileAppDataZaldelixPath = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + "EVNOTEC" + Path.DirectorySeparatorChar + sProductString + Path.DirectorySeparatorChar + sProductYearVersion + Path.DirectorySeparatorChar + sProductLanguage + Path.DirectorySeparatorChar;
+            string sPath = sInstallFolder + "UserDataCache" + Path.DirectorySeparatorChar;
+            string sZwFileListFilePathName = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), "Installer", "MSI27CAD.tmp") + Path.DirectorySeparatorChar;
             sZwFileListFilePathName = sZwFileListFilePathName + "FILELIST." + sProductString.ToUpper() + "." + sProductYearVersion.ToUpper() + "." + sProductLanguage.ToUpper() + ".db";
 
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.menuc" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.menur" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZALDELIX.mns" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menuc" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menur" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.mns" );
 
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZALDELIX.menuc" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZALDELIX.menur" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZALDELIX.mns" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menuc" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.menur" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZALDELIX.mns" );
 
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.menuc" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.menur" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADSTD.mns" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menuc" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menur" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.mns" );
 
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADSTD.menuc" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADSTD.menur" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADSTD.mns" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menuc" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.menur" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADSTD.mns" );
 
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.menuc" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.menur" );
-            DelOneFile( sUserProfileAppDataZaldelixPath + @"Support\ZWCADLT.mns" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menuc" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menur" );
+            DelOneFile( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.mns" );
 
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADLT.menuc" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADLT.menur" );
-            DelOneFile( sPath + sProductLanguage + @"\Support\ZWCADLT.mns" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menuc" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.menur" );
+            DelOneFile( sPath + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "ZWCADLT.mns" );
 
             DelOneDirectory( sUserProfileAppDataZaldelixPath + @"Recent", true);
-            DelOneDirectory( sUserProfileAppDataZaldelixPath + @"Support\Profiles", true);
+            DelOneDirectory( sUserProfileAppDataZaldelixPath + "Support" + Path.DirectorySeparatorChar + "Profiles", true);
             
 
             if ( File.Exists( sZwFileListFilePathName ) )
@@ -597,14 +597,14 @@ namespace CalteNex
 
                     {
                         string sAppDataPrepath = sUserProfileAppDataZaldelixPath;
-                        sAppDataPrepath = sAppDataPrepath.TrimEnd(@"\".ToCharArray());
-                        sAppDataPrepath = sAppDataPrepath.Substring(0, sAppDataPrepath.LastIndexOf(@"\"));
+                        sAppDataPrepath = sAppDataPrepath.TrimEnd(Path.DirectorySeparatorChar);
+                        sAppDataPrepath = sAppDataPrepath.Substring(0, sAppDataPrepath.LastIndexOf(Path.DirectorySeparatorChar));
                         CleanAppData(sAppDataPrepath, "zwco.log");
                     }
                     {
                         string sLocalAppDataPrepath = sUserProfileLocalAppDataZaldelixPath;
-                        sLocalAppDataPrepath = sLocalAppDataPrepath.TrimEnd(@"\".ToCharArray());
-                        sLocalAppDataPrepath = sLocalAppDataPrepath.Substring(0, sLocalAppDataPrepath.LastIndexOf(@"\"));
+                        sLocalAppDataPrepath = sLocalAppDataPrepath.TrimEnd(Path.DirectorySeparatorChar);
+                        sLocalAppDataPrepath = sLocalAppDataPrepath.Substring(0, sLocalAppDataPrepath.LastIndexOf(Path.DirectorySeparatorChar));
                         CleanAppData(sLocalAppDataPrepath, @"/:*?");
                     }
                     DelOneFile(sZwFileListFilePathName);
@@ -642,7 +642,7 @@ namespace CalteNex
                 catch
                 { 
                 }
-                sUserPath = sUserPath.Substring(0, sUserPath.LastIndexOf(@"\"));
+                sUserPath = sUserPath.Substring(0, sUserPath.LastIndexOf(Path.DirectorySeparatorChar));
             }
         }
 
@@ -902,9 +902,9 @@ namespace CalteNex
             }
 
             string sPath = sINSTALLFOLDER;
-            if( @"\" != sPath.Substring(sPath.Length-1) )
+            if( Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length-1) )
             {
-                sPath += @"\";
+                sPath += Path.DirectorySeparatorChar;
             }
 
             string sTempFileName = sInstallFNPDriverFileName;
@@ -956,9 +956,9 @@ namespace CalteNex
                 sINSTALLFOLDER = sTARGETDIR;
             }
             string sPath = sINSTALLFOLDER;
-            if( @"\" != sPath.Substring(sPath.Length-1) )
+            if( Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length-1) )
             {
-                sPath += @"\";
+                sPath += Path.DirectorySeparatorChar;
             }
 
             string sTempFileName = sInstallEpsPrinterFileName;
@@ -1032,7 +1032,7 @@ namespace CalteNex
             string sProductString = session["ProductString"];
             string sProductYearVersion = session["ProductYearVersion"];
 
-	        string sZwFileListFilePathName = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\EVNOTEC\" + sProductString + @"\" + sProductYearVersion + @"\" + sProductLanguage + @"\Support\Profiles\Default\Profile.xml";
+	        string sZwFileListFilePathName = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + "EVNOTEC" + Path.DirectorySeparatorChar + sProductString + Path.DirectorySeparatorChar + sProductYearVersion + Path.DirectorySeparatorChar + sProductLanguage + Path.DirectorySeparatorChar + "Support" + Path.DirectorySeparatorChar + "Profiles" + Path.DirectorySeparatorChar + "Default" + Path.DirectorySeparatorChar + "Profile.xml";
             if( sProductFullName.Length==0 || sProductLanguage.Length==0 )
             {
                 return ActionResult.Success;
@@ -1043,9 +1043,9 @@ namespace CalteNex
                 sINSTALLFOLDER = sTARGETDIR;
             }
             string sPath = sINSTALLFOLDER;
-            if (@"\" != sPath.Substring(sPath.Length - 1))
+            if (Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length - 1))
             {
-                sPath += @"\";
+                sPath += Path.DirectorySeparatorChar;
             }
 
             string sTempFileName = sRegisterAddRemoveItemFileName;
@@ -1099,9 +1099,9 @@ namespace CalteNex
             if (sRegFileBasePath.Length > 0 && sRegFileList.Length > 0)
             {
                 string sPath = sRegFileBasePath;
-                if( @"\" != sPath.Substring(sPath.Length-1) )
+                if( Path.DirectorySeparatorChar.ToString() != sPath.Substring(sPath.Length-1) )
                 {
-                    sPath += @"\";
+                    sPath += Path.DirectorySeparatorChar;
                 }
                 string[] sRegIndexArr = sRegFileList.Split(new char[1] { ',' });
 
