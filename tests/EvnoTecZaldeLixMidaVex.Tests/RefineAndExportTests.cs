@@ -1,0 +1,93 @@
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using EvnoTec.ZaldeLix.MidaVex;
+using Xunit;
+
+namespace EvnoTecZaldeLixMidaVex.Tests
+{
+    public class RefineAndExportTests
+    {
+        private static MidaVexRefineDataTable Report(out DataTable result)
+        {
+            var report = Drawings.Extracted(Drawings.DoorsAndWindows(Drawings.NewFolder())).Report;
+            result = report.CreateTable();
+            return report;
+        }
+
+        private static string[] Column(MidaVexRefineDataTable report, string globalName)
+        {
+            var view = report.ReportView;
+            return Enumerable.Range(0, view.Count).Select(i => view[i][globalName].ToString()).ToArray();
+        }
+
+        [Fact]
+        public void SortOrdersTheViewByAColumn()
+        {
+            var report = Report(out _);
+            report.UpdateSortString("ZcDxObjectTypeName", false);
+            report.ReportView.Sort = report.SortSpecification;
+            Assert.Equal(new[] { "Window", "Door", "Door" }, Column(report, "ZcDxObjectTypeName"));
+            report.UpdateSortString("ZcDxObjectTypeName", true);
+            report.ReportView.Sort = report.SortSpecification;
+            Assert.Equal(new[] { "Door", "Door", "Window" }, Column(report, "ZcDxObjectTypeName"));
+        }
+
+        [Fact]
+        public void FilterKeepsMatchingRowsAndRefusesOneTheViewCannotEvaluate()
+        {
+            var report = Report(out _);
+            int width = report.IndexOf("WIDTH");
+            Assert.True(report.AddFilter(width, "[WIDTH] = '1500'"));
+            Assert.Equal(new[] { "Window" }, Column(report, "ZcDxObjectTypeName"));
+            Assert.False(report.AddFilter(width, "[NOSUCH] = 1"));
+            Assert.Equal(new[] { "Window" }, Column(report, "ZcDxObjectTypeName"));
+        }
+
+        [Fact]
+        public void MergingIdenticalRowsCountsThemAndCanBeUndone()
+        {
+            var report = Report(out _);
+            report.AggregateIdenticalRows();
+            Assert.Equal(new[] { "2", "1" }, Enumerable.Range(0, report.ReportView.Count).Select(i => report.ReportView[i]["ZcDxCount"].ToString()).OrderByDescending(x => x));
+            report.UnAggregateIdenticalRows();
+            Assert.Equal(3, report.ReportView.Count);
+        }
+
+        [Fact]
+        public void FooterSumsACountColumn()
+        {
+            var report = Report(out _);
+            int count = report.GetCountColIndex();
+            report.AddFooter(count, MidaVexSubTotalMode.Sum);
+            Assert.True(report.HasSubTotalRow);
+            var result = report.CreateTable();
+            Assert.Equal("3", result.Rows[result.Rows.Count - 1][0].ToString());
+            report.RemoveFooter(count);
+            Assert.False(report.HasSubTotalRow);
+        }
+
+        [Fact]
+        public void ExportWritesCsvTxtAndXlsx()
+        {
+            Report(out var table);
+            string dir = Drawings.NewFolder();
+            MidaVexExportFileUtils.SaveDataTableToFile(Path.Combine(dir, "r.csv"), table, MidaVexExportFileUtils.FileType.csv, true);
+            MidaVexExportFileUtils.SaveDataTableToFile(Path.Combine(dir, "r.txt"), table, MidaVexExportFileUtils.FileType.txt, true);
+            MidaVexExportFileUtils.SaveDataTableToFile(Path.Combine(dir, "r.xlsx"), table, MidaVexExportFileUtils.FileType.xlsx, true);
+
+            var csv = File.ReadAllLines(Path.Combine(dir, "r.csv"));
+            Assert.Equal("Object count,Object Type,WIDTH,MAKER", csv[0].TrimStart('\uFEFF'));
+            Assert.Contains("1,Door,900,ACME", csv);
+            Assert.Contains("1\tWindow\t1500\t", File.ReadAllLines(Path.Combine(dir, "r.txt")));
+            using (var zip = ZipFile.OpenRead(Path.Combine(dir, "r.xlsx")))
+            using (var sheet = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+            {
+                string xml = sheet.ReadToEnd();
+                Assert.Contains(">Window<", xml);
+                Assert.Contains(">1500<", xml);
+            }
+        }
+    }
+}
