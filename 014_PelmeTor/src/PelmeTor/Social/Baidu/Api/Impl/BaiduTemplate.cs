@@ -435,8 +435,7 @@ namespace PelmeTor.Social.Baidu.Api.Impl
         }
        
         /// <summary>
-        /// Both the keyword and the flag go under the same key, so the collection joins them into
-        /// one comma-separated value.
+        /// The keyword goes under "wd" and the recursion flag under its own key, "re".
         /// </summary>
         public Task<JsonObject> SearchAsync(string path, string keyword, bool searchAll = false)
         {
@@ -447,7 +446,7 @@ namespace PelmeTor.Social.Baidu.Api.Impl
             parameters.Add(BaiduUtility.s_sMethod, "search");
             parameters.Add(BaiduUtility.s_sFilePath, path);
             parameters.Add(BaiduUtility.s_sKeyword, keyword);
-            parameters.Add(BaiduUtility.s_sKeyword, searchAll ? "0" : "1");
+            parameters.Add("re", searchAll ? "0" : "1");
             parameters.Add(BaiduUtility.s_sAccessToken, AccessToken);
             return this.RestTemplate.PostForObjectAsync<JsonObject>(BuildUri(BaiduUtility.s_sScopeFile, parameters, OperationType.Normal), null );
         }
