@@ -38,8 +38,10 @@ static class MonoProgram
         IntPtr display = XOpenDisplay(IntPtr.Zero);
         if (display == IntPtr.Zero) throw new InvalidOperationException("no X display");
         var p = Process.Start(new ProcessStartInfo("mono", "--debug \"" + exe + "\"") { WorkingDirectory = dir, UseShellExecute = false });
+        // When each window was first seen, and when the close was last sent to it (sent again
+        // every 2 seconds while the window is there, in case the program was not ready for it)
         var seen = new Dictionary<IntPtr, DateTime>();
-        var done = new HashSet<IntPtr>();
+        var sent = new Dictionary<IntPtr, DateTime>();
         try
         {
             for (DateTime end = DateTime.Now.AddMinutes(2); !p.WaitForExit(200);)
@@ -47,15 +49,16 @@ static class MonoProgram
                 if (DateTime.Now > end) { p.Kill(); throw new TimeoutException(exe + " did not end"); }
                 foreach (var w in Windows(display, XDefaultRootWindow(display)))
                 {
-                    if (done.Contains(w.Key) || Array.IndexOf(titles, w.Value) < 0) continue;
+                    if (Array.IndexOf(titles, w.Value) < 0) continue;
                     if (!seen.ContainsKey(w.Key)) { seen[w.Key] = DateTime.Now; continue; }
                     if (DateTime.Now - seen[w.Key] < TimeSpan.FromSeconds(1)) continue;
+                    if (sent.ContainsKey(w.Key) && DateTime.Now - sent[w.Key] < TimeSpan.FromSeconds(2)) continue;
                     var e = new ClientMessage { type = 33, display = display, window = w.Key, format = 32,
                         message_type = XInternAtom(display, "WM_PROTOCOLS", false), data0 = XInternAtom(display, "WM_DELETE_WINDOW", false) };
                     XSendEvent(display, w.Key, false, IntPtr.Zero, ref e);
                     XFlush(display);
-                    done.Add(w.Key);
-                    closed.Add(w.Value);
+                    if (!sent.ContainsKey(w.Key)) closed.Add(w.Value);
+                    sent[w.Key] = DateTime.Now;
                 }
             }
             return p.ExitCode;
