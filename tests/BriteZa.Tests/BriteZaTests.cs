@@ -396,6 +396,37 @@ namespace BriteZa.Tests
             window.Dispose();
         }
 
+        [Fact]
+        public void HandleUserData_BackUpAndRestore_CopyFoldersAndRegistryThroughRegExe()
+        {
+            string common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            string roaming = Path.Combine(AppData, "EVNOTEC", "ZWCADM", "2906", "zh-CN");
+            string machine = Path.Combine(common, "EVNOTEC", "ZWCADM", "2906", "zh-CN");
+            string key = @"Software\EVNOTEC\ZWCADM\2906\zh-CN";
+            Touch(Path.Combine(roaming, "user.lsp"));
+            Touch(Path.Combine(machine, "machine.cfg"));
+            using (var k = Key(Registry.CurrentUser, key)) k.SetValue("Workspace", "mine");
+            try
+            {
+                Assert.Equal(0, BriteZa.Forms.HandleUserDataForm.BackupAndRestoreUserData("ZWCADM", "zh-CN", "2906", "backup", quiet: true));
+                Assert.True(File.Exists(Path.Combine(roaming + "_Bak", "BriteZaBackup", "CU_User_Config_64.reg")));
+                Assert.True(File.Exists(Path.Combine(machine + "_Bak", "machine.cfg")));
+
+                File.Delete(Path.Combine(roaming, "user.lsp"));
+                Registry.CurrentUser.DeleteSubKeyTree(key);
+                Assert.Equal(0, BriteZa.Forms.HandleUserDataForm.BackupAndRestoreUserData("ZWCADM", "zh-CN", "2906", "restore", cleanBackupAfterRestore: true, quiet: true));
+                Assert.True(File.Exists(Path.Combine(roaming, "user.lsp")));
+                using (var k = Registry.CurrentUser.OpenSubKey(key)) Assert.Equal("mine", k.GetValue("Workspace"));
+                Assert.False(Directory.Exists(roaming + "_Bak"));
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(AppData, "EVNOTEC", "ZWCADM", "2906"), true);
+                Directory.Delete(Path.Combine(common, "EVNOTEC", "ZWCADM", "2906"), true);
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\EVNOTEC\ZWCADM\2906", false);
+            }
+        }
+
         static object Field(object target, string name) => target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
     }
 }

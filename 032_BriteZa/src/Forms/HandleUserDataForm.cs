@@ -365,7 +365,7 @@ namespace BriteZa.Forms
                                 if (MessageBox.Show($"Backup directory already exists: {backupFolder}, do you want to delete it first? (Note: The user data operation will be terminated if you choose not to delete it.)", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                                 {
                                     // 删除已有备份文件夹
-                                    Directory.Delete(@"\\?\" + backupFolder, recursive: true);
+                                    Directory.Delete(Path.DirectorySeparatorChar == '\\' ? @"\\?\" + backupFolder : backupFolder, recursive: true);
                                 }
                                 else
                                 {
@@ -542,7 +542,7 @@ namespace BriteZa.Forms
                             // The \\?\ prefix lets Directory.Delete handle trees deeper than the
                             // 260-character MAX_PATH limit. The prefix needs an absolute path,
                             // which GetFolderPath supplies.
-                            Directory.Delete(@"\\?\" + backupFolder, recursive: true);
+                            Directory.Delete(Path.DirectorySeparatorChar == '\\' ? @"\\?\" + backupFolder : backupFolder, recursive: true);
                         }
                     }
                 }
