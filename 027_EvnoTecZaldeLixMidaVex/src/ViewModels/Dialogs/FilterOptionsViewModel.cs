@@ -87,7 +87,7 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Dialogs
             var data = report.OriData;
             var values = data == null || !data.Columns.Contains(column.GlobalName)
                 ? new List<object>()
-                : data.Rows.Cast<DataRow>().Select(r => r[column.GlobalName]).Distinct().OrderBy(v => v is DBNull ? "" : Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
+                : data.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted).Select(r => r[column.GlobalName]).Distinct().OrderBy(v => v is DBNull ? "" : Convert.ToString(v, CultureInfo.InvariantCulture)).ToList();
             Values = values.Select(v => new FilterValueItem(v)).ToList();
         }
 
