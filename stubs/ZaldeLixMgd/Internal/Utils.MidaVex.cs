@@ -52,10 +52,20 @@ namespace EvnoTec.ZaldeLix.Internal
             {
                 Type[] types;
                 try { types = assembly.GetTypes(); } catch { continue; }
-                foreach (var method in types.SelectMany(t => t.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance)))
-                    foreach (Runtime.CommandMethodAttribute a in method.GetCustomAttributes(typeof(Runtime.CommandMethodAttribute), false))
-                        if (a.LocalizedNameId == id)
-                            return a.GlobalName;
+                foreach (var type in types)
+                {
+                    try
+                    {
+                        foreach (var method in type.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance))
+                            foreach (Runtime.CommandMethodAttribute a in method.GetCustomAttributes(typeof(Runtime.CommandMethodAttribute), false))
+                                if (a.LocalizedNameId == id)
+                                    return a.GlobalName;
+                    }
+                    catch (Exception)
+                    {
+                        // a type that can't be loaded here (a WPF window under Mono) holds no commands to name
+                    }
+                }
             }
             return id;
         }
