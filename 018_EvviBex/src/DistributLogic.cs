@@ -30,14 +30,14 @@ namespace EvviBex
 
             //Roaming
             String szRoaming = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            szRoaming = szRoaming.Replace('/', '\\');           
+            szRoaming = szRoaming.Replace('/', Path.DirectorySeparatorChar);           
             szRoaming = szRoaming.TrimEnd(new char[] { '\\' });
             if(!szRoaming.Equals(distributor.OriginalRoaming, StringComparison.CurrentCultureIgnoreCase)) {
                 distributor.ReplaceRecord.Add(distributor.OriginalRoaming, szRoaming);
             }
             //Local
             String szLocal = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            szLocal = szLocal.Replace('/', '\\');
+            szLocal = szLocal.Replace('/', Path.DirectorySeparatorChar);
 
             szLocal = szLocal.TrimEnd(new char[] { '\\' });
             if (!szLocal.Equals(distributor.OriginalLocal, StringComparison.CurrentCultureIgnoreCase)) {
@@ -45,7 +45,7 @@ namespace EvviBex
             }
             //Temp
             String szTemp = System.IO.Path.GetTempPath();
-            szTemp = szTemp.Replace('/', '\\');
+            szTemp = szTemp.Replace('/', Path.DirectorySeparatorChar);
 
             szTemp = szTemp.TrimEnd(new char[] { '\\' });
             if (!szTemp.Equals(distributor.OriginalTemp, StringComparison.CurrentCultureIgnoreCase)) {
@@ -53,7 +53,7 @@ namespace EvviBex
             }
             //Desktop
             String szDesktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            szDesktop = szDesktop.Replace('/', '\\');
+            szDesktop = szDesktop.Replace('/', Path.DirectorySeparatorChar);
 
             szDesktop = szDesktop.TrimEnd(new char[] { '\\' });
             if (!szDesktop.Equals(distributor.OriginalDesktop, StringComparison.CurrentCultureIgnoreCase)) {
@@ -61,7 +61,7 @@ namespace EvviBex
             }
             //My Documents
             String szMyDocuments = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            szMyDocuments = szMyDocuments.Replace('/', '\\');
+            szMyDocuments = szMyDocuments.Replace('/', Path.DirectorySeparatorChar);
 
             szMyDocuments = szMyDocuments.TrimEnd(new char[] { '\\' });
             if (!szMyDocuments.Equals(distributor.OriginalMyDocuments, StringComparison.CurrentCultureIgnoreCase)) {
@@ -81,7 +81,7 @@ namespace EvviBex
                 throw new MissingApplicationInstallPathException("ZALDELIX");
             }
 
-            szCurInstall = szCurInstall.Replace('/', '\\');
+            szCurInstall = szCurInstall.Replace('/', Path.DirectorySeparatorChar);
             szCurInstall = szCurInstall.TrimEnd(new char[] { '\\' });
             if (!szCurInstall.Equals(distributor.OriginalInstallPath, StringComparison.CurrentCultureIgnoreCase)) {
                 distributor.ReplaceRecord.Add(distributor.OriginalInstallPath, szCurInstall);
@@ -268,7 +268,7 @@ namespace EvviBex
                 entry = entry.Remove(i, 1);
             }
 
-            entry = entry.Replace('/', '\\');
+            entry = entry.Replace('/', Path.DirectorySeparatorChar);
             entry = entry.Trim(new char[] { '\\' });
 
             return entry;

@@ -53,30 +53,30 @@ namespace EvviBex
             attrs.Add(MigrateConstant.sMigrateBetweenName, "SameVersion");
             // Roaming path
             string roamingPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.None);
-            // Folder paths are stored with backslashes and no trailing separator, so
+            // Folder paths are stored with the system separator and no trailing separator, so
             // "C:\Users\a\AppData\Roaming\" is recorded as "C:\Users\a\AppData\Roaming". This
             // keeps them matching when they are compared or substituted on unpacking.
-            roamingPath = roamingPath.Replace('/', '\\');
+            roamingPath = roamingPath.Replace('/', Path.DirectorySeparatorChar);
             roamingPath = roamingPath.TrimEnd('\\');
             attrs.Add(MigrateConstant.sPackerRoamingName, roamingPath);
             // Local path
             string localPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.None);
-            localPath = localPath.Replace('/', '\\');
+            localPath = localPath.Replace('/', Path.DirectorySeparatorChar);
             localPath = localPath.TrimEnd('\\');
             attrs.Add(MigrateConstant.sPackerLocalName, localPath);
             // Temp path
             string tempPath = Path.GetTempPath();
-            tempPath = tempPath.Replace('/', '\\');
+            tempPath = tempPath.Replace('/', Path.DirectorySeparatorChar);
             tempPath = tempPath.TrimEnd('\\');
             attrs.Add(MigrateConstant.sPackerTempName, tempPath);
             // Desktop path
             string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.None);
-            desktopPath = desktopPath.Replace('/', '\\');
+            desktopPath = desktopPath.Replace('/', Path.DirectorySeparatorChar);
             desktopPath = desktopPath.TrimEnd('\\');
             attrs.Add(MigrateConstant.sPackerDesktopName, desktopPath);
             // My Documents path
             string mydocsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.None);
-            mydocsPath = mydocsPath.Replace('/', '\\');
+            mydocsPath = mydocsPath.Replace('/', Path.DirectorySeparatorChar);
             mydocsPath = mydocsPath.TrimEnd('\\');
             attrs.Add(MigrateConstant.sPackerMyDocuments, mydocsPath);
             // ZALDELIX install path
@@ -94,7 +94,7 @@ namespace EvviBex
                 throw new MissingApplicationInstallPathException(basicInfo.displayName);
             }
             // Unlike the other folders, a trailing backslash here is not trimmed.
-            zaldelixPath = zaldelixPath.Replace('/', '\\');
+            zaldelixPath = zaldelixPath.Replace('/', Path.DirectorySeparatorChar);
             attrs.Add(MigrateConstant.sPackerZaldeLixInstallPath, zaldelixPath);
             // User name
             attrs.Add(MigrateConstant.sPackerUserName, packer.MigrateContext.CurrentWindowUserName);
