@@ -46,6 +46,40 @@ namespace ElmeRia.Tests
         }
 
         [Fact]
+        public void DataSourceFolderDrawingsAreSelectedDeselectedInvertedAndSaved()
+        {
+            string dir = CommandLineExtractionTests.NewFolder();
+            string a = Path.Combine(dir, "a.dwg"), b = Path.Combine(dir, "b.dwg");
+            File.WriteAllText(a, "");
+            File.WriteAllText(b, "");
+            // The wizard runs on the active document.
+            EvnoTec.ZaldeLix.ApplicationServices.Core.Application.DocumentManager.Open(CommandLineExtractionTests.Drawing(CommandLineExtractionTests.NewFolder()));
+            var manager = new MidaVexDataExtractionManager();
+            var step = new DataSourceStepViewModel(manager);
+            step.AddFolderOptionsRequested += (s, e) =>
+            {
+                e.IsConfirmed = true;
+                e.FolderPath = dir;
+                e.IncludeSubFolders = true;
+                e.SelectedNewDrawingPaths.AddRange(new[] { a, b });
+            };
+            step.AddFolderCommand.Execute(null);
+            var folderNode = step.DrawingItems[0].Children.Single();
+            Assert.Equal(dir, folderNode.FullPath);
+            Assert.True(folderNode.IsChecked == true && step.CanMoveNext());
+
+            step.DeselectAllNodesCommand.Execute(null);
+            Assert.True(folderNode.Children.All(n => n.IsChecked == false));
+            step.InvertSelectionCommand.Execute(null);
+            Assert.True(folderNode.Children.All(n => n.IsChecked == true));
+
+            step.OnLeavingStep();
+            var folder = manager.DrawingDataExtractor.Settings.DrawingList.Folders.Single();
+            Assert.Equal(dir, folder.Folder.ToString());
+            Assert.Equal(new[] { a, b }, folder.SelectedFiles.Select(f => f.ToString()).OrderBy(f => f));
+        }
+
+        [Fact]
         public void SortEntriesComeFromTheReportAndMove()
         {
             var report = Extraction.Report();
