@@ -2,6 +2,7 @@
 // outside source, kept in the drawing's data link dictionary) and their manager.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EvnoTec.ZaldeLix.Runtime;
 
 namespace EvnoTec.ZaldeLix.DatabaseServices
@@ -64,17 +65,41 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
 
         public DataLinkOption DataLinkOption { get; set; }
 
+        // The host's data adapters by id: the class whose static Update(DataLink, LinkedData) reads a link's source.
+        // "ZcDxDataAdapter" is the id that the data extraction plug-in writes into its links; the host serves it
+        // with the extraction engine's adapter.
+        private static readonly Dictionary<string, string> s_adapters = new Dictionary<string, string>
+        {
+            { "ZcDxDataAdapter", "EvnoTec.ZaldeLix.MidaVex.MidaVexDataAdapterUtil, EvnoTecZaldeLixMidaVex" },
+        };
+
+        /// <summary>The link's source read by its data adapter, as a grid of text.</summary>
+        internal TableContent ReadSource()
+        {
+            string typeName;
+            var type = DataAdapterId != null && s_adapters.TryGetValue(DataAdapterId, out typeName) ? Type.GetType(typeName, false) : null;
+            var update = type == null ? null : type.GetMethod("Update", new[] { typeof(DataLink), typeof(LinkedData) });
+            if (update == null)
+                throw new Runtime.Exception(ErrorStatus.NotApplicable, "no data adapter " + DataAdapterId);
+            var content = new TableContent();
+            var status = (ErrorStatus)update.Invoke(null, new object[] { this, content });
+            if (status != ErrorStatus.OK)
+                throw new Runtime.Exception(status);
+            return content;
+        }
+
         /// <summary>
-        /// Refreshes the link between its source and the tables that use it. The host does this through the data
-        /// adapter registered for DataAdapterId; the stand-in has no adapters, so it only records the update.
+        /// Refreshes the tables that use the link from its source (SourceToData), through the data adapter of
+        /// DataAdapterId; the stand-in writes nothing back to a source (DataToSource).
         /// </summary>
         public void Update(UpdateDirection direction, UpdateOption option)
         {
-            LastUpdate = direction;
+            if (direction != UpdateDirection.SourceToData || Database == null)
+                return;
+            var content = ReadSource();
+            foreach (var table in Database.Objects.OfType<Table>().Where(t => !t.IsErased).ToList())
+                table.FillLinkedCells(ObjectId, content);
         }
-
-        /// <summary>The direction of the last Update (0 before any).</summary>
-        public UpdateDirection LastUpdate { get; private set; }
 
         /// <summary>The file that the link reads: its connection string.</summary>
         public System.Collections.Specialized.StringCollection GetSourceFiles(DataLinkGetSourceContext context)

@@ -213,10 +213,26 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
             return style == null ? 2.5 : style.TextHeight(rt);
         }
 
+        /// <summary>Links the cell to a data link; with update the link's source fills the table from that cell.</summary>
         public void SetDataLink(int row, int column, ObjectId dataLinkId, bool update)
         {
             Check(row, column);
             m_dataLinks[((long)row << 32) | (uint)column] = dataLinkId;
+            if (update && !dataLinkId.IsNull)
+                FillLinkedCells(dataLinkId, ((DataLink)dataLinkId.GetObject(OpenMode.ForRead)).ReadSource());
+        }
+
+        /// <summary>Writes the linked data into the cells from each cell linked to the link, growing the table as needed.</summary>
+        internal void FillLinkedCells(ObjectId dataLinkId, TableContent content)
+        {
+            foreach (var link in m_dataLinks.Where(l => l.Value == dataLinkId).ToList())
+            {
+                int row = (int)(link.Key >> 32), column = (int)link.Key;
+                SetSize(Math.Max(NumRows, row + content.NumberOfRows), Math.Max(NumColumns, column + content.NumberOfColumns));
+                for (int r = 0; r < content.NumberOfRows; r++)
+                    for (int c = 0; c < content.NumberOfColumns; c++)
+                        SetValue(row + r, column + c, content.GetValue(r, c));
+            }
         }
 
         public ObjectId GetDataLink(int row, int column)
