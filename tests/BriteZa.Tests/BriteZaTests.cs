@@ -188,13 +188,28 @@ namespace BriteZa.Tests
         }
 
         [Fact]
-        public void CleanApp_NotConfirmed_LeavesTheProductInstalled()
+        public void CleanApp_UninstallsAndCleansOnlyOnceConfirmed()
         {
-            string guid = "{E3EF45C8-A002-0000-A001-4C588D515586}";
+            string guid = "{E3EF45C8-A002-1033-A001-4C588D515586}";
+            string userKey = @"SOFTWARE\EVNOTEC\ZWCADM\2029\en-US";
             RegisterProduct(guid, "29.0.0.1", TempDir());
-            WithDialogs<BriteZa.Forms.CleanConfirmForm>(form => form.Close(), () => Run("CleanApp", "ZWCADM", "en-US", "2029"));
-            Assert.True(KeyExists(Registry.LocalMachine, Uninstall + guid));
-            Registry.LocalMachine.DeleteSubKeyTree(Uninstall + guid);
+            Key(Registry.CurrentUser, userKey).Close();
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = TempDir();
+            try
+            {
+                WithDialogs<BriteZa.Forms.CleanConfirmForm>(form => form.Close(), () => Run("CleanApp", "ZWCADM", "en-US", "2029"));
+                Assert.True(KeyExists(Registry.LocalMachine, Uninstall + guid));
+                Assert.True(KeyExists(Registry.CurrentUser, userKey));
+
+                WithDialogs<BriteZa.Forms.CleanConfirmForm>(form => { form.DialogResult = DialogResult.Yes; }, () => Run("CleanApp", "ZWCADM", "en-US", "2029"));
+                Assert.False(KeyExists(Registry.LocalMachine, Uninstall + guid));
+                Assert.False(KeyExists(Registry.CurrentUser, userKey));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
         }
 
         [Fact]

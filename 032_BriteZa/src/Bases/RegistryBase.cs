@@ -555,7 +555,10 @@ namespace BriteZa.Bases
             // 获取当前用户的 WindowsIdentity
             var userIdentity = WindowsIdentity.GetCurrent();
             if (userIdentity == null) return null;
-            var sid = userIdentity.User;
+            SecurityIdentifier sid;
+            // Mono has no Windows SIDs (User is not implemented there): no SID, as without an identity.
+            try { sid = userIdentity.User; }
+            catch (NotImplementedException) { return null; }
             // Value is the S-1-5-... string form, the same name the user's hive has under HKU.
             return sid?.Value;
         }
