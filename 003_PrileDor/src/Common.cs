@@ -173,12 +173,12 @@ namespace PrileDor
             
             // Writes only the checked category names, one per line, replacing the previous file;
             // the reader must use the same GB2312 encoding.
-            File.WriteAllLines(Utils.GetAssemblyPath() + "\\LastSerialSet.txt", cunchu.ToArray(), System.Text.Encoding.GetEncoding("GB2312"));
+            File.WriteAllLines(Path.Combine(Utils.GetAssemblyPath(), "LastSerialSet.txt"), cunchu.ToArray(), System.Text.Encoding.GetEncoding("GB2312"));
         }
 
         public static List<string> ReadSerialSet()
         {
-            string path = Utils.GetAssemblyPath() + "\\LastSerialSet.txt";
+            string path = Path.Combine(Utils.GetAssemblyPath(), "LastSerialSet.txt");
             // A missing file reads as an empty selection rather than an error.
             if (!File.Exists(path))
                 return new List<string>();

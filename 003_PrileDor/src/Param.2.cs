@@ -278,7 +278,7 @@ namespace PrileDor
       public static string GetRevitParam(Autodesk.Revit.DB.Element e, string en, string key)
         {
 
-            string filename = Utils.GetAssemblyPath() + "\\" + RevitParamFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitParamFile);
             string val = INI.ReadIniData(en, key, "", filename);
             if (val.Trim() == "")
                 return null;
@@ -620,7 +620,7 @@ namespace PrileDor
         //通过这个得到EP的做法类型/交易编码
         public static Dictionary<string, GouJian> GetGouJianMap()
         {
-            string filename = Utils.GetAssemblyPath() + "\\" + MapFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), MapFile);
 
             List<string> sect = INI.ReadSections(filename);
             string[] ss = sect.ToArray();
@@ -662,7 +662,7 @@ namespace PrileDor
 
         public static void GetRevitGouJianParamMap()
         {
-            string filename = Utils.GetAssemblyPath() + "\\" + RevitParamFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitParamFile);
             List<string> sect = INI.ReadSections(filename);
             foreach (string s in sect)
             {
@@ -692,7 +692,7 @@ namespace PrileDor
 
         public static void GetGouJianRuleMap()
         {
-            string filename = Utils.GetAssemblyPath() + "\\" + MapRuleFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), MapRuleFile);
             List<string> sect = INI.ReadSections(filename);
             foreach (string s in sect)
             {
@@ -715,21 +715,21 @@ namespace PrileDor
         //收集按照Revit格式存储的Key-Value对应表
         public static void GetRevitInternalParam()
         {
-                string filename = Utils.GetAssemblyPath() + "\\" + RevitInternalParamFile;
+                string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitInternalParamFile);
                 RevitInternalParam = JSONObject.Create(System.IO.File.ReadAllText(filename, Encoding.GetEncoding("GB2312")));    
         }
 
         //建筑细部程度
         public static void GetViewDetailParam()
         {
-            string filename = Utils.GetAssemblyPath() + "\\" + ViewDetailFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), ViewDetailFile);
             if (System.IO.File.Exists(filename))
                 ViewDetailParam = JSONObject.Create(System.IO.File.ReadAllText(filename, Encoding.GetEncoding("GB2312")));    
         }
 
         public static void GetFamilyParam()
         {
-            string filename = Utils.GetAssemblyPath() + "\\" + FamilyParamFile;
+            string filename = System.IO.Path.Combine(Utils.GetAssemblyPath(), FamilyParamFile);
             if (System.IO.File.Exists(filename))
                 FamilyParam = JSONObject.Create(System.IO.File.ReadAllText(filename, Encoding.GetEncoding("GB2312")));
         }
@@ -834,34 +834,39 @@ namespace PrileDor
         //同Display_Map
         public static string GetMapText()
         {
-            return System.IO.File.ReadAllText(Utils.GetAssemblyPath() + "\\" + MapFile, Encoding.GetEncoding("GB2312"));
+            return System.IO.File.ReadAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), MapFile), Encoding.GetEncoding("GB2312"));
         }
 
         //同Display_Rule
         public static string GetMapRuleText()
         {
-            return System.IO.File.ReadAllText(Utils.GetAssemblyPath() + "\\" + MapRuleFile, Encoding.GetEncoding("GB2312"));
+            return System.IO.File.ReadAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), MapRuleFile), Encoding.GetEncoding("GB2312"));
         }
 
         //同Display_Param
         public static string GetRevitParamText()
         {
-            return System.IO.File.ReadAllText(Utils.GetAssemblyPath() + "\\" + RevitParamFile, Encoding.GetEncoding("GB2312"));
+            return System.IO.File.ReadAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitParamFile), Encoding.GetEncoding("GB2312"));
+        }
+
+        internal static string MapFilePath()
+        {
+            return System.IO.Path.Combine(Utils.GetAssemblyPath(), MapFile);
         }
 
         public static void AppendMapText(string text)
         {
-            System.IO.File.AppendAllText(Utils.GetAssemblyPath() + "\\" + MapFile, text, Encoding.GetEncoding("GB2312"));
+            System.IO.File.AppendAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), MapFile), text, Encoding.GetEncoding("GB2312"));
         }
 
         public static void AppendMapRuleText(string text)
         {
-            System.IO.File.AppendAllText(Utils.GetAssemblyPath() + "\\" + MapRuleFile, text, Encoding.GetEncoding("GB2312"));
+            System.IO.File.AppendAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), MapRuleFile), text, Encoding.GetEncoding("GB2312"));
         }
 
         public static void AppendRevitParamText(string text)
         {
-            System.IO.File.AppendAllText(Utils.GetAssemblyPath() + "\\" + RevitParamFile, text, Encoding.GetEncoding("GB2312"));
+            System.IO.File.AppendAllText(System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitParamFile), text, Encoding.GetEncoding("GB2312"));
         }
 
         /// <summary>
@@ -872,7 +877,7 @@ namespace PrileDor
         {
             if (GouJianMap.ContainsKey(SectionName))
                 return;
-            INI.WriteSections(SectionName, vals, Utils.GetAssemblyPath()+"\\"+MapFile);
+            INI.WriteSections(SectionName, vals, System.IO.Path.Combine(Utils.GetAssemblyPath(), MapFile));
         }
 
         public static void SafeWriteRevitParamIni(string SectionName, Dictionary<string, string> vals)
@@ -880,7 +885,7 @@ namespace PrileDor
             if (RevitParamMap.ContainsKey(SectionName))
                 return;
 
-            INI.WriteSections(SectionName, vals, Utils.GetAssemblyPath() + "\\" + RevitParamFile);
+            INI.WriteSections(SectionName, vals, System.IO.Path.Combine(Utils.GetAssemblyPath(), RevitParamFile));
         }
     }
 }

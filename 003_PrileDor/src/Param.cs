@@ -92,7 +92,7 @@ namespace PrileDor
                 {
                     // Lines are split on "\n" only, so a trailing "\r" from Windows text is left
                     // on; Trim removes it before the checks.
-                    string[] t = System.Windows.Clipboard.GetText().Split("\n");
+                    string[] t = System.Windows.Clipboard.GetText().Split('\n');
                     for (int i = 0; i < t.Length; i++)
                     {
                         if (t[i].Trim() == "")

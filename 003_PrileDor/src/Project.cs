@@ -517,12 +517,12 @@ namespace PrileDor
         delegate void SetProgressValueFunc(int v);
         /// <summary>
         /// The value is only set when a cross-thread invoke is needed. A call made on the form's
-        /// own thread does nothing. It also throws if ImportProgress has not been created yet,
-        /// because the form thread may not have reached that point.
+        /// own thread does nothing, and so does one made before the form thread has created the
+        /// progress bar.
         /// </summary>
         public static void SetImportProgressVal(int val)
         {
-            if (ImportProgress.InvokeRequired)
+            if (ImportProgress != null && ImportProgress.InvokeRequired)
             {
                 ImportProgress.Invoke(new SetProgressValueFunc(v => {
                     ImportProgress.Value = val;

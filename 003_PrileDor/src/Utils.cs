@@ -29,7 +29,7 @@ namespace PrileDor
         public static String GetAssemblyPath()
         {
             string filePath = Assembly.GetExecutingAssembly().Location;
-            return Path.GetDirectoryName(filePath) + "\\..";
+            return Path.Combine(Path.GetDirectoryName(filePath), "..");
 
         }
 
@@ -225,7 +225,7 @@ namespace PrileDor
                 GetIniKeys(iniFilename, buffer, keyBuffer, bufferSize);
 
                 // 分割并输出每个键名
-                 lines = keyBuffer.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+                 lines = keyBuffer.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             }
 
@@ -257,7 +257,7 @@ namespace PrileDor
 
     class Log
     {
-        public static string logFile = Utils.GetAssemblyPath() + "\\Export.log";
+        public static string logFile = Path.Combine(Utils.GetAssemblyPath(), "Export.log");
 
 
         public static void InitialLog()
