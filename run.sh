@@ -9,6 +9,6 @@ exe=$(find "$root" -path '*/bin/Debug/net48/*' -name "$name.exe" -not -path '*/t
 [ -n "$exe" ] || { echo "no build of $name.exe: run dotnet build Parts.sln first" >&2; exit 1; }
 export PATH="$root/stubs/bin:$PATH"
 if [ -z "${DISPLAY:-}" ]; then
-  exec xvfb-run -a -s "-screen 0 1280x1024x24" mono --debug "$exe" "$@"
+  exec xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" mono --debug "$exe" "$@"
 fi
 exec mono --debug "$exe" "$@"

@@ -4,7 +4,7 @@
 set -u
 cd "$(dirname "$0")"
 if [ -z "${DISPLAY:-}" ] && [ -z "${IN_XVFB:-}" ]; then
-  IN_XVFB=1 exec xvfb-run -a -s "-screen 0 1280x1024x24" "$0" "$@"
+  IN_XVFB=1 exec xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" "$0" "$@"
 fi
 export PATH="$(pwd)/stubs/bin:$PATH"
 # With arguments (names of test projects, e.g. ZwBase.Tests), builds and runs only those.
