@@ -91,7 +91,6 @@ namespace EvnoTec.ZaldeLix.ApplicationServices
             {
                 Core.Application.SetSystemVariable(Name, value);
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
-                Core.Application.RaiseSystemVariableChanged(Name);
             }
         }
 

@@ -27,9 +27,14 @@ namespace EvnoTec.ZaldeLix.ApplicationServices.Core
             return value;
         }
 
+        /// <summary>Sets a system variable; an existing one keeps its type, as the host converts the value to it.</summary>
         public static void SetSystemVariable(string name, object value)
         {
+            object old;
+            if (s_variables.TryGetValue(name, out old) && old != null && value is IConvertible && value.GetType() != old.GetType())
+                value = Convert.ChangeType(value, old.GetType(), System.Globalization.CultureInfo.InvariantCulture);
             s_variables[name] = value;
+            RaiseSystemVariableChanged(name);
         }
 
         /// <summary>The value of a system variable; null when there is none of that name.</summary>
