@@ -25,7 +25,10 @@ for proj in "${projects[@]}"; do
   dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
   [ -f "$dll" ] || { echo "missing $dll" >&2; failed=$((failed + 1)); status=1; continue; }
   log=$(mktemp)
-  mono --debug "$runner" "$dll" -nologo -noshadow -parallel none 2>&1 | tee "$log"
+  # Output goes to a file, not a pipe, so a stray child process cannot hold the run open; a hung
+  # test assembly is stopped after 15 minutes and counts as failed.
+  timeout -k 10 900 mono --debug "$runner" "$dll" -nologo -noshadow -parallel none > "$log" 2>&1 < /dev/null
+  cat "$log"
   line=$(grep -E "^\s*$name\s+Total:" "$log" | tail -1)
   if [ -z "$line" ]; then failed=$((failed + 1)); status=1; rm -f "$log"; continue; fi
   t=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line")

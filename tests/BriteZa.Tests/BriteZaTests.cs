@@ -67,6 +67,7 @@ namespace BriteZa.Tests
                 key.SetValue("Version", 1, RegistryValueKind.DWord);
                 key.SetValue("VersionMajor", 25, RegistryValueKind.DWord);
                 key.SetValue("VersionMinor", 0, RegistryValueKind.DWord);
+                key.Flush();
             }
         }
 
@@ -420,7 +421,12 @@ namespace BriteZa.Tests
             string key = @"Software\EVNOTEC\ZWCADM\2906\zh-CN";
             Touch(Path.Combine(roaming, "user.lsp"));
             Touch(Path.Combine(machine, "machine.cfg"));
-            using (var k = Key(Registry.CurrentUser, key)) k.SetValue("Workspace", "mine");
+            using (var k = Key(Registry.CurrentUser, key))
+            {
+                k.SetValue("Workspace", "mine");
+                // reg.exe reads the registry from disk in its own process.
+                k.Flush();
+            }
             try
             {
                 Assert.Equal(0, BriteZa.Forms.HandleUserDataForm.BackupAndRestoreUserData("ZWCADM", "zh-CN", "2906", "backup", quiet: true));
