@@ -1410,9 +1410,15 @@ namespace EvnoTec.ZaldeLix.MidaVex
             ColumnsVisible(-1, true);
         }
 
+        /// <summary>
+        /// A distance in the linear unit format lunitnumber (LUNITS numbering) with the format's
+        /// "%prN" precision, or the drawing's precision when it names none.
+        /// </summary>
         public static string GetFormatValue(object objval, MidaVexFormatInfo finfo, int lunitnumber)
         {
-            return string.Empty;
+            Match pr = Regex.Match(finfo.Format, @"%pr(\d+)");
+            int precision = pr.Success ? int.Parse(pr.Groups[1].Value) : -1;
+            return Converter.DistanceToString(Convert.ToDouble(objval, System.Globalization.CultureInfo.InvariantCulture), (DistanceUnitFormat)lunitnumber, precision);
         }
 
         public bool IsCountCol(int nColIndex)

@@ -23,6 +23,13 @@ namespace EvnoTecZaldeLixMidaVex.Tests
         }
 
         [Fact]
+        public void LinearUnitFormatsGiveTheDistanceWithTheFormatsPrecision()
+        {
+            Assert.Equal("1234.57", MidaVexRefineDataTable.ApplyFormat(1234.5678, new MidaVexFormatInfo { Format = "%lu6%pr2" }));
+            Assert.Equal("12.500", MidaVexRefineDataTable.ApplyFormat(12.5, new MidaVexFormatInfo { Format = "%lu4%pr3" }));
+        }
+
+        [Fact]
         public void SortOrdersTheViewByAColumn()
         {
             var report = Report(out _);
