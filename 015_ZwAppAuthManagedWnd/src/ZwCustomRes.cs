@@ -7,8 +7,8 @@ namespace ZwAppAuthManagedWnd
 {
     /// <summary>
     /// OEM branding read from the file named by CyvovelAppAuthInfo.AppCustomResFileName: a text
-    /// file of "id=text" lines for strings; icons are image files named after their id (.ico or
-    /// .png) in the same folder.
+    /// file of "id=text" lines for strings; icons are .ico files named after their id in the same
+    /// folder.
     /// </summary>
     public class ZwCustomRes
     {
@@ -46,22 +46,19 @@ namespace ZwAppAuthManagedWnd
         /// </summary>
         public object GetOEMIcon(string id, System.Drawing.Size size)
         {
-            foreach (string sExt in new[] { ".ico", ".png" })
+            string sFile = Path.Combine(m_sFolder, id + ".ico");
+            if (!File.Exists(sFile))
             {
-                string sFile = Path.Combine(m_sFolder, id + sExt);
-                if (File.Exists(sFile))
-                {
-                    BitmapImage image = new BitmapImage();
-                    image.BeginInit();
-                    image.UriSource = new Uri(sFile);
-                    image.DecodePixelWidth = size.Width;
-                    image.DecodePixelHeight = size.Height;
-                    image.CacheOption = BitmapCacheOption.OnLoad;
-                    image.EndInit();
-                    return image;
-                }
+                return null;
             }
-            return null;
+            BitmapImage image = new BitmapImage();
+            image.BeginInit();
+            image.UriSource = new Uri(sFile);
+            image.DecodePixelWidth = size.Width;
+            image.DecodePixelHeight = size.Height;
+            image.CacheOption = BitmapCacheOption.OnLoad;
+            image.EndInit();
+            return image;
         }
     }
 }
