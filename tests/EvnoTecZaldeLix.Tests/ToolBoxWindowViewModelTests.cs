@@ -40,7 +40,6 @@ namespace EvnoTecZaldeLix.Tests
       this["IsLockFixedWindow"] = true;
       Assert.Equal(7, LockUI);
 
-      Application.SetSystemVariable("LOCKUI", (short)7);
       this["IsLockFloatedToolbar"] = false;
       Assert.Equal(3, LockUI);
 
