@@ -850,20 +850,19 @@ namespace DetailClass
                 return;
             }
             ReplaceClassName(selectedNode.Text, text);
-            // For a root, the children whose parent entry names the old root are pointed at the
-            // new name.
+            // The children whose parent entry names the old name are pointed at the new name.
+            Dictionary<string, string> dictionary = FileOpr.ReadAllItems(this.classfile, selectedNode.Text);
+            foreach (KeyValuePair<string, string> keyValuePair in dictionary)
+            {
+                if (keyValuePair.Value == "sub")
+                {
+                    FileOpr.WriteValue(this.classfile, "class", keyValuePair.Key, text);
+                }
+            }
             if (selectedNode.Parent == null)
             {
                 FileOpr.CopySection(this.classfile, selectedNode.Text, text);
                 FileOpr.WriteValue(this.classfile, "class", text, "");
-                Dictionary<string, string> dictionary = FileOpr.ReadAllItems(this.classfile, selectedNode.Text);
-                foreach (KeyValuePair<string, string> keyValuePair in dictionary)
-                {
-                    if (keyValuePair.Value == "sub")
-                    {
-                        FileOpr.WriteValue(this.classfile, "class", keyValuePair.Key, text);
-                    }
-                }
                 FileOpr.DeleteSection(this.classfile, selectedNode.Text);
                 FileOpr.DeleteKey(this.classfile, "class", selectedNode.Text);
             }

@@ -67,19 +67,27 @@ public class Form1Tests
     }
 
     [Fact]
-    public void Rename_RenamesTheSectionAndTheKeys()
+    public void Rename_RenamesTheSectionAndTheKeys_AndTheTreeLoadsAgain()
     {
-        using (Ui ui = new Ui(Classes, Attris))
+        string saved;
+        using (Ui ui = new Ui(Classes.Replace("钢管=管道\n", "钢管=管道\n无缝管=钢管\n").Replace("[钢管]\n", "[钢管]\n无缝管=sub\n"), Attris))
         {
             ui.Select("钢管");
             ui.Menu("cmtree", 5, "铜管");
-            Assert.Equal("管道,管道/铜管,阀门", ui.TreeText);
+            Assert.Equal("管道,管道/铜管,铜管/无缝管,阀门", ui.TreeText);
             var items = DetailClass.FileOpr.ReadAllItems(ui.Form.classfile, "Class");
             Assert.Equal("管道", items["铜管"]);
+            Assert.Equal("铜管", items["无缝管"]);
             Assert.False(items.ContainsKey("钢管"));
             Assert.Equal("sub", DetailClass.FileOpr.ReadItemValue(ui.Form.classfile, "管道", "铜管", null));
             Assert.Equal("A1", DetailClass.FileOpr.ReadItemValue(ui.Form.classfile, "铜管", "spec", null));
             Assert.Empty(DetailClass.FileOpr.ReadAllItems(ui.Form.classfile, "钢管"));
+            saved = ui.Read("detailclass.ini");
+        }
+        using (Ui ui = new Ui(saved, Attris))
+        {
+            Assert.Equal("管道,管道/铜管,铜管/无缝管,阀门", ui.TreeText);
+            Assert.Empty(ui.Messages);
         }
     }
 
