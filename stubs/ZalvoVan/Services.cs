@@ -1,5 +1,5 @@
 // Stand-in for the host's ribbon core (EvnoTec.*): ComponentManager, key tips, drag and drop, the Win32 wrappers and the
-// layout constants that ZalvoVan's files call. The host sets what it owns (ribbon, menu, window); the rest is kept here.
+// layout constants that ZalvoVan's files call. The host sets what it owns (ribbon, toolbox, window); the rest is kept here.
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.InteropServices;
@@ -22,7 +22,9 @@ namespace EvnoTec.Windows
     private static object mRibbon, mToolBox, mResources;
     public static RibbonControl Ribbon { get => (RibbonControl)mRibbon; set => mRibbon = value; }
     public static ToolboxControl ToolBox { get => (ToolboxControl)mToolBox; set => mToolBox = value; }
-    public static ApplicationMenu ApplicationMenu { get; set; }
+    private static ApplicationMenu mApplicationMenu;
+    /// <summary>The application menu; the core creates it on first use, as its constructor is internal.</summary>
+    public static ApplicationMenu ApplicationMenu { get => mApplicationMenu ??= new ApplicationMenu(); set => mApplicationMenu = value; }
     public static ComponentSettings Settings { get; } = new ComponentSettings();
     public static ComponentTheme CurrentTheme { get; } = new ComponentTheme();
     public static IntPtr ApplicationWindow { get; set; }
