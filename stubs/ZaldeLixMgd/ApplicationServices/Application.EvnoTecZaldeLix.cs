@@ -56,6 +56,13 @@ namespace EvnoTec.ZaldeLix.ApplicationServices
     {
         private readonly Dictionary<string, SystemVariable> m_items = new Dictionary<string, SystemVariable>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The host always has DBMOD (0: the drawing is unmodified), which the drawing tabs bind to.</summary>
+        public SystemVariables()
+        {
+            if (Core.Application.TryGetSystemVariable("DBMOD") == null)
+                Core.Application.SetSystemVariable("DBMOD", (short)0);
+        }
+
         /// <summary>The variable of that name; null when the host has none.</summary>
         public SystemVariable this[string name]
         {
@@ -74,12 +81,17 @@ namespace EvnoTec.ZaldeLix.ApplicationServices
         }
     }
 
-    /// <summary>One system variable; setting Value sets it in the host and tells listeners.</summary>
+    /// <summary>One system variable; it tells listeners whenever the host's variable is set, also through Value.</summary>
     public partial class SystemVariable : INotifyPropertyChanged
     {
         internal SystemVariable(string name)
         {
             Name = name;
+            Core.Application.SystemVariableChanged += (sender, e) =>
+            {
+                if (string.Equals(e.Name, Name, StringComparison.OrdinalIgnoreCase))
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
+            };
         }
 
         public string Name { get; }
@@ -90,7 +102,6 @@ namespace EvnoTec.ZaldeLix.ApplicationServices
             set
             {
                 Core.Application.SetSystemVariable(Name, value);
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
             }
         }
 
