@@ -516,6 +516,22 @@ namespace EvnoTec.ZaldeLix.UserControls
 			}
 		}
 
+		/// <summary>Closes the drawing of every tab.</summary>
+		private void CloseAllMenuItemClickHandler(object sender, RoutedEventArgs e)
+		{
+			if (DataContext is FileTabsData fileTabsData)
+			{
+				foreach (var win in new List<WindowData>(fileTabsData.Windows))
+					win.Close();
+			}
+		}
+
+		/// <summary>Copies the full path of the tab the menu was opened on, else of the current tab.</summary>
+		private void CopyPathMenuItemClickHandler(object sender, RoutedEventArgs e)
+		{
+			(ContextMenu.Tag as WindowData ?? (DataContext as FileTabsData)?.CurrentWindow)?.CopyFullPath();
+		}
+
 		private string GetOpenAdditionalFileLocationMenuHeader()
 		{
 			var fileMenuHeader = RibbonUpdataEngine.Instance().GetAdditionalFileMenuHeader();
