@@ -1,7 +1,8 @@
 // Stand-in for the CAD host's managed API (EvnoTec.ZaldeLix.DatabaseServices): the drawing's layer, text style and
-// registered application tables (made on first use, with layer "0" and text style "Standard"), the current layer
+// registered application tables (made on first use unless the drawing read holds one, with layer "0" and text style "Standard"), the current layer
 // and text style, and the current dimension style's values.
 using System;
+using System.Linq;
 
 namespace EvnoTec.ZaldeLix.DatabaseServices
 {
@@ -50,6 +51,10 @@ namespace EvnoTec.ZaldeLix.DatabaseServices
             if (!id.IsNull)
                 return id;
             var table = newTable();
+            // A drawing read from its file may hold the table without naming it in its header.
+            var read = Objects.FirstOrDefault(o => o.GetType() == table.GetType());
+            if (read != null)
+                return id = read.ObjectId;
             id = AddObject(table, ObjectId.Null, null);
             if (firstRecord != null)
                 table.Add(firstRecord());
