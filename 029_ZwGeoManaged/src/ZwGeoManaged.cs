@@ -36,31 +36,7 @@ namespace ZwGeoManaged
 
     public class ZwGeoConfigFileManaged
     {
-        /// <summary>
-        /// 读取自定义地图服务配置文件。
-        /// </summary>
-        /// <param name="fileName">配置文件路径</param>
-        /// <returns></returns>
-        public static MapCustomServiceInfoManaged ReadCustomServiceInfo(string fileName)
-        {
-            using (System.IO.StreamReader reader = new System.IO.StreamReader(fileName))
-            {
-                return (MapCustomServiceInfoManaged)new System.Xml.Serialization.XmlSerializer(typeof(MapCustomServiceInfoManaged)).Deserialize(reader);
-            }
-        }
 
-        /// <summary>
-        /// 保存自定义地图服务配置文件。
-        /// </summary>
-        /// <param name="fileName">配置文件路径</param>
-        /// <param name="info">自定义地图服务配置信息</param>
-        public static void WriteCustomServiceInfo(string fileName, MapCustomServiceInfoManaged info)
-        {
-            using (System.IO.StreamWriter writer = new System.IO.StreamWriter(fileName))
-            {
-                new System.Xml.Serialization.XmlSerializer(typeof(MapCustomServiceInfoManaged)).Serialize(writer, info);
-            }
-        }
     }
 
 

@@ -1,4 +1,3 @@
-using System.IO;
 using ZwGeoManaged;
 using Xunit;
 
@@ -19,29 +18,5 @@ public class ZwGeoManagedTests
         int refreshes = Module1.MapRefreshCount;
         ZwMapServiceUtilityManaged.RefreshAllMaps();
         Assert.Equal(refreshes + 1, Module1.MapRefreshCount);
-    }
-
-    [Fact]
-    public void CustomServiceConfigFileKeepsWhatWasWritten()
-    {
-        string file = Path.GetTempFileName();
-        try
-        {
-            var info = new MapCustomServiceInfoManaged { ServiceName = "Intranet map", ServiceUrl = "http://localhost/wms", IsRevertYAxis = true, MaxLevel = 18 };
-            info.ExtraData.Add("offline");
-            ZwGeoConfigFileManaged.WriteCustomServiceInfo(file, info);
-
-            MapCustomServiceInfoManaged read = ZwGeoConfigFileManaged.ReadCustomServiceInfo(file);
-            Assert.Equal("Intranet map", read.ServiceName);
-            Assert.Equal("http://localhost/wms", read.ServiceUrl);
-            Assert.True(read.IsRevertYAxis);
-            Assert.Equal(-1, read.MinLevel);
-            Assert.Equal(18, read.MaxLevel);
-            Assert.Equal(new[] { "offline" }, read.ExtraData);
-        }
-        finally
-        {
-            File.Delete(file);
-        }
     }
 }
