@@ -45,11 +45,16 @@ namespace EvnoTecZaldeLixMidaVex.Tests
         public void FilterKeepsMatchingRowsAndRefusesOneTheViewCannotEvaluate()
         {
             var report = Report(out _);
+            // A new report merges identical rows; the refine step applies that when it opens.
+            report.AggregateIdenticalRows();
             int width = report.IndexOf("WIDTH");
             Assert.True(report.AddFilter(width, "[WIDTH] = '1500'"));
             Assert.Equal(new[] { "Window" }, Column(report, "ZcDxObjectTypeName"));
             Assert.False(report.AddFilter(width, "[NOSUCH] = 1"));
             Assert.Equal(new[] { "Window" }, Column(report, "ZcDxObjectTypeName"));
+            report.RemoveFilter(width);
+            Assert.False(report.HasFilters());
+            Assert.Equal(new[] { "Door:2", "Window:1" }, Column(report, "ZcDxObjectTypeName").Zip(Column(report, "ZcDxCount"), (n, c) => n + ":" + c).OrderBy(x => x));
         }
 
         [Fact]
