@@ -15,8 +15,8 @@ namespace DallaRel
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Editor ed = doc.Editor;
-            // The options stay as set for the next labels; the first label takes them from the drawing.
-            if (DimOrdinateBlock.DefaultOpt == null)
+            // The options stay as set for the next labels of the drawing; its first label takes them from it.
+            if (DimOrdinateBlock.DefaultOpt == null || DimOrdinateBlock.DefaultOpt.TextStyleId.Database != doc.Database)
             {
                 DimOrdinateBlock.DefaultOpt = new DimOrdinateOption(doc.Database, ed.CurrentUserCoordinateSystem);
             }

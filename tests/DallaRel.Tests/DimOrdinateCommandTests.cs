@@ -128,6 +128,16 @@ public class DimOrdinateCommandTests : IDisposable
     }
 
     [Fact]
+    public void ADrawingOpenedLaterTakesTheOptionsFromItself()
+    {
+        Run("0,0,0\n5,5,0\n");
+        Application.DocumentManager.Open(m_drawing);
+        Run("0,0,0\n5,5,0\n");
+
+        Assert.All(Entities(Labels(BlockTableRecord.ModelSpace).Single()).OfType<DBText>(), t => Assert.Same(Db, t.TextStyleId.Database));
+    }
+
+    [Fact]
     public void LabelGoesToPaperSpaceOnlyWithPaperSpaceActiveAndNoViewportEntered()
     {
         Db.TileMode = false;
