@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 using EvnoTec.Internal.Windows;
 using EvnoTec.Private.Windows;
 using EvnoTec.Windows;
@@ -20,7 +21,8 @@ namespace EvnoTec.Windows
   {
     // The WPF-typed state is held as object, so that the class also loads where only WindowsBase is present.
     private static object mRibbon, mToolBox, mResources;
-    public static RibbonControl Ribbon { get => (RibbonControl)mRibbon; set => mRibbon = value; }
+    /// <summary>The host's ribbon; once it is given, the key tips listen to the keyboard.</summary>
+    public static RibbonControl Ribbon { get => (RibbonControl)mRibbon; set { mRibbon = value; _ = Settings.KeyTipManager; } }
     public static ToolboxControl ToolBox { get => (ToolboxControl)mToolBox; set => mToolBox = value; }
     private static ApplicationMenu mApplicationMenu;
     /// <summary>The application menu; the core creates it on first use, as its constructor is internal.</summary>
@@ -70,12 +72,24 @@ namespace EvnoTec.Windows
 
   public class ComponentSettings
   {
-    public KeyTipManager KeyTipManager => (KeyTipManager)(mKeyTipManager ??= new KeyTipManager());
+    public KeyTipManager KeyTipManager => (KeyTipManager)(mKeyTipManager ??= CreateKeyTipManager());
     private object mKeyTipManager;
     public ApplicationButtonKeyTipPopup ApplicationButtonKeyTipPopup => (ApplicationButtonKeyTipPopup)(mPopup ??= new ApplicationButtonKeyTipPopup());
     private object mPopup;
     public Themes CurrentTheme { get; set; }
     public bool CanPixelShaderWork { get; set; }
+
+    /// <summary>The key tips see each message of the thread's loop (WPF's, or the host's through ComponentDispatcher) first.</summary>
+    private static KeyTipManager CreateKeyTipManager()
+    {
+      var manager = new KeyTipManager();
+      ComponentDispatcher.ThreadPreprocessMessage += (ref MSG msg, ref bool handled) =>
+      {
+        if (!handled)
+          handled = manager.ProcessKey(new NativeMethods.CWPSTRUCT { hwnd = msg.hwnd, message = (uint)msg.message, wParam = msg.wParam, lParam = msg.lParam });
+      };
+      return manager;
+    }
   }
 
   public class ComponentTheme
