@@ -859,6 +859,9 @@ namespace DetailClass
                     FileOpr.WriteValue(this.classfile, "class", keyValuePair.Key, text);
                 }
             }
+            // The class's attribute list moves with it.
+            FileOpr.CopySection(this.attrifile, selectedNode.Text, text);
+            FileOpr.DeleteSection(this.attrifile, selectedNode.Text);
             if (selectedNode.Parent == null)
             {
                 FileOpr.CopySection(this.classfile, selectedNode.Text, text);

@@ -82,6 +82,8 @@ public class Form1Tests
             Assert.Equal("sub", DetailClass.FileOpr.ReadItemValue(ui.Form.classfile, "管道", "铜管", null));
             Assert.Equal("A1", DetailClass.FileOpr.ReadItemValue(ui.Form.classfile, "铜管", "spec", null));
             Assert.Empty(DetailClass.FileOpr.ReadAllItems(ui.Form.classfile, "钢管"));
+            Assert.Equal("DN", DetailClass.FileOpr.ReadItemValue(ui.Form.attrifile, "铜管", "value", null));
+            Assert.Empty(DetailClass.FileOpr.ReadAllItems(ui.Form.attrifile, "钢管"));
             saved = ui.Read("detailclass.ini");
         }
         using (Ui ui = new Ui(saved, Attris))
