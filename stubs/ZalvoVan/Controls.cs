@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -103,7 +104,36 @@ namespace EvnoTec.Windows
     ICommand ICommandTarget.CommandHandlerInternal => CommandHandler ?? ComponentManager.CommandHandler;
     void ICommandTarget.OnPreviewExecute(object param) => ComponentManager.OnPreviewExecute(param);
     public void UnpinAndCloseSlideOut() { foreach (RibbonTab t in Tabs) foreach (RibbonPanel p in t.Panels) if (p.IsPinned) p.IsPinned = false; }
-    public void UpdateFloatingPanels() { }
+    /// <summary>
+    /// Floating panels of the tabs go into frames at their floating place, one frame a floating group (group 0: a frame
+    /// of its own); a panel no longer floating leaves its frame for its tab again, and a frame left empty closes.
+    /// </summary>
+    public void UpdateFloatingPanels()
+    {
+      foreach (RibbonPanelFrame frame in FloatingPanelFrames.ToArray())
+      {
+        foreach (RibbonPanel panel in frame.Panels.Where(p => !p.IsFloating).ToList())
+        {
+          frame.Panels.Remove(panel);
+          panel.ParentCollection = panel.Tab?.Panels as RibbonPanelDraggableCollection;
+        }
+        if (frame.Panels.Count == 0) { FloatingPanelFrames.Remove(frame); frame.Close(); }
+      }
+      foreach (RibbonTab tab in Tabs)
+        foreach (RibbonPanel panel in tab.Panels.Where(p => p.IsFloating && p.FloatingFrame == null).ToList())
+        {
+          RibbonPanelFrame frame = panel.FloatingGroup == 0 ? null :
+            FloatingPanelFrames.FirstOrDefault(f => f.Tab == tab && f.FloatingGroup == panel.FloatingGroup);
+          if (frame == null)
+          {
+            frame = new RibbonPanelFrame { Tab = tab, FloatingGroup = panel.FloatingGroup, Orientation = panel.FloatingOrientation,
+              Left = panel.InitialFloatingLocation.X, Top = panel.InitialFloatingLocation.Y };
+            FloatingPanelFrames.Add(frame);
+          }
+          frame.Panels.Add(panel);
+          frame.ShowWindow();
+        }
+    }
     public void UpdateMergedContextualPanels() { }
   }
 
