@@ -90,7 +90,7 @@ namespace EvnoTec.ZaldeLix.ViewModel.DocumentSwitch
 
         internal DrawingTabUpdateHelper UpdateHelper { get; private set; }
 
-        /// <summary>Opens the folder of the tab's drawing (the tab given, else the current one).</summary>
+        /// <summary>Opens the folder of the current tab's drawing.</summary>
         public ICommand OpenAdditionalFileLocationCommand { get; private set; }
 
         private void OpenAdditionalFileLocation()
