@@ -519,12 +519,6 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
             }
         }
 
-        /// <summary>
-        /// Get a TableStyle based on zctable style's name
-        /// </summary>
-        /// <param name="db"></param>
-        /// <param name="tableStyleName"></param>
-        /// <returns></returns>
         // The window's question stands in a method of its own, so that the command line's path, which never
         // asks it, runs where the WPF assemblies are missing (Mono).
         private static bool ConfirmLargeTableInWindow()
@@ -532,6 +526,12 @@ namespace EvnoTec.ZaldeLix.MidaVex.Utility
             return MessageBoxResult.Yes == LocalizedMessageBox.Show(EvnoTec.ZaldeLix.ApplicationServices.Core.Application.MainWindow.Handle, ElmeRiaRes.IDS_ZALDELIX_CHOOSEOUTPUT_PROMPT_EXCEED_2000, ElmeRiaRes.IDS_ZALDELIX_APP_NAME, MessageBoxButton.YesNo, MessageBoxImage.Question);
         }
 
+        /// <summary>
+        /// Get a TableStyle based on zctable style's name
+        /// </summary>
+        /// <param name="db"></param>
+        /// <param name="tableStyleName"></param>
+        /// <returns></returns>
         public static ObjectId GetTableStyle(Database db, string tableStyleName)
         {
             ObjectId styleId = ObjectId.Null;

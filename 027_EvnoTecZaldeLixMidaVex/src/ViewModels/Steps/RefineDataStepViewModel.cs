@@ -214,9 +214,16 @@ namespace EvnoTec.ZaldeLix.MidaVex.ViewModels.Steps
                 OnPropertyChanged("IsSeparateCombineMode");
                 OnPropertyChanged("IsSumCombineMode");
                 OnPropertyChanged("CurColHasFilter");
+                OnPropertyChanged(nameof(ContextColumnSortAscending));
+                OnPropertyChanged(nameof(ContextColumnSortDescending));
 
             }
         }
+
+        /// <summary>The ticks of the context menu's sort items: the context column leads the sort in that direction.</summary>
+        public bool ContextColumnSortAscending => GetFirstSortColumn() == _contextColumnId + " ASC";
+        public bool ContextColumnSortDescending => GetFirstSortColumn() == _contextColumnId + " DESC";
+
         /// <summary>
         /// Backing fields are set directly because every column is already shown. A null id in the
         /// event means all columns.
