@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using EvnoTec.ZaldeLix.DatabaseServices;
+using EvnoTec.ZaldeLix.Geometry;
 using EvnoTec.ZaldeLix.MidaVex;
 using Xunit;
 
@@ -65,6 +68,35 @@ namespace EvnoTecZaldeLixMidaVex.Tests
             Assert.Equal(new[] { "2", "1" }, Enumerable.Range(0, report.ReportView.Count).Select(i => report.ReportView[i]["ZcDxCount"].ToString()).OrderByDescending(x => x));
             report.UnAggregateIdenticalRows();
             Assert.Equal(3, report.ReportView.Count);
+        }
+
+        [Fact]
+        public void SumCombineModeMergesRowsThatDifferInANumberAndAddsItUp()
+        {
+            string dir = Drawings.NewFolder(), drawing = Path.Combine(dir, "lines.dwg");
+            var db = new Database(true, true);
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                ms.AppendEntity(new Line(Point3d.Origin, new Point3d(3, 4, 0)));
+                ms.AppendEntity(new Line(Point3d.Origin, new Point3d(6, 8, 0)));
+                tr.Commit();
+            }
+            db.SaveAs(drawing, DwgVersion.Current);
+            var manager = Drawings.Collected(drawing);
+            var extractor = manager.DrawingDataExtractor;
+            extractor.Settings.SetSelectedTypesAndProperties(extractor.AllTypesAndPropertiesMap, new List<string> { "AcDbLine" }, new List<string> { "Layer", "Length" });
+            Assert.True(extractor.ExtractPropertyData(dir));
+            var report = manager.Report;
+            report.Create(extractor.ExtractedData, extractor.Settings.SelectedTypesAndProperties);
+            report.AggregateIdenticalRows();
+            Assert.Equal(2, report.ReportView.Count);
+            // Only a number can be summed: a text column stays separate.
+            report[report.IndexOf("Layer")].CombineMode = MidaVexCombineMode.Sum;
+            Assert.Equal(MidaVexCombineMode.Separate, report[report.IndexOf("Layer")].CombineMode);
+            report[report.IndexOf("Length")].CombineMode = MidaVexCombineMode.Sum;
+            var result = report.CreateTable();
+            Assert.Equal(new[] { "2|Line|0|15.0000" }, result.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
         [Fact]
