@@ -23,7 +23,7 @@ namespace BriteZa.Tests
 
         static BriteZaTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.GetDirectoryName(typeof(BriteZaTests).Assembly.Location);
             while (!File.Exists(Path.Combine(dir, "Parts.sln"))) dir = Path.GetDirectoryName(dir);
             Environment.SetEnvironmentVariable("PATH", Path.Combine(dir, "stubs", "bin") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         }
@@ -318,7 +318,7 @@ namespace BriteZa.Tests
                 Assert.Contains("ZALDELIX_SP1_CHS.msp", File.ReadAllText(lang));
 
                 // The same version again is refused.
-                Registry.LocalMachine.OpenSubKey(Uninstall + guid, true).SetValue("DisplayVersion", "25.0.2.200");
+                using (var key = Registry.LocalMachine.OpenSubKey(Uninstall + guid, true)) key.SetValue("DisplayVersion", "25.0.2.200");
                 Assert.Equal(7253, Run("InstallPatches", "--quiet"));
             }
             finally
@@ -397,9 +397,14 @@ namespace BriteZa.Tests
             var click = typeof(BriteZa.Forms.BriteZaForm).GetMethod("btnOk_Click", BindingFlags.NonPublic | BindingFlags.Instance);
             combo.SelectedItem = "Check Process";
             var boxes = ((Panel)Field(window, "panelParameters")).Controls.OfType<TextBox>().ToList();
-            boxes[0].Text = "sleep";
+            // The check waits while any process of that name runs: a copy of sleep under a name of
+            // its own, so that other processes on the machine named sleep don't keep it open.
+            string name = "bz" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string sleepCopy = Path.Combine(TempDir(), name);
+            File.Copy("/bin/sleep", sleepCopy);
+            boxes[0].Text = name;
             boxes[2].Text = "en-US";
-            using (var sleep = Process.Start("sleep", "30"))
+            using (var sleep = Process.Start(sleepCopy, "30"))
             {
                 // The process check stays open until the process has gone.
                 WithDialogs<BriteZa.Forms.CheckProcForm>(form => { if (!sleep.HasExited) sleep.Kill(); }, () => click.Invoke(window, new object[] { null, EventArgs.Empty }));
@@ -419,6 +424,9 @@ namespace BriteZa.Tests
             string roaming = Path.Combine(AppData, "EVNOTEC", "ZWCADM", "2906", "zh-CN");
             string machine = Path.Combine(common, "EVNOTEC", "ZWCADM", "2906", "zh-CN");
             string key = @"Software\EVNOTEC\ZWCADM\2906\zh-CN";
+            // A backup left by a run that was stopped would make the backup fail with 1740.
+            foreach (string dir in new[] { roaming + "_Bak", machine + "_Bak" })
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Touch(Path.Combine(roaming, "user.lsp"));
             Touch(Path.Combine(machine, "machine.cfg"));
             using (var k = Key(Registry.CurrentUser, key))

@@ -60,18 +60,19 @@ namespace CalteNex.Tests
             Assert.Equal("font", File.ReadAllText(font));
             Assert.True(File.Exists(Path.Combine(UserData, "2024", "en-US", "Support", "ZALDELIX.CUIX")));
 
+            // Answers the dialog whenever it shows, however slow the machine, until the action has ended.
+            var ended = new ManualResetEventSlim();
             var answer = new Thread(() =>
             {
-                for (int i = 0; i < 200; i++)
+                while (!ended.Wait(50))
                 {
                     var form = Application.OpenForms.OfType<KeepUserDataForm>().FirstOrDefault();
                     if (form != null && form.Visible) { form.BeginInvoke(new Action(() => form.btnNo.PerformClick())); return; }
-                    Thread.Sleep(50);
                 }
             });
             answer.Start();
-            Assert.Equal(ActionResult.Success, Run("ZwRemoveUserDataEx", product.Concat(new[] { "UILevel=5", "REMOVE=ALL" }).ToArray()));
-            answer.Join();
+            try { Assert.Equal(ActionResult.Success, Run("ZwRemoveUserDataEx", product.Concat(new[] { "UILevel=5", "REMOVE=ALL" }).ToArray())); }
+            finally { ended.Set(); answer.Join(); }
 
             Assert.False(File.Exists(font));
             Assert.False(Directory.Exists(UserData));
@@ -187,10 +188,10 @@ namespace CalteNex.Tests
         {
             RegistryKey cr = Registry.ClassesRoot;
             cr.CreateSubKey(@"ZALDELIX.ZPVB.2019\shell").Close();
-            cr.CreateSubKey(@"ZALDELIX.Application.2019\CLSID").SetValue("null", "{1}");
+            using (var clsid = cr.CreateSubKey(@"ZALDELIX.Application.2019\CLSID")) clsid.SetValue("null", "{1}");
             Assert.Equal(ActionResult.Success, Run("PatchAction"));
             Assert.Null(cr.OpenSubKey("ZALDELIX.ZPVB.2019"));
-            Assert.DoesNotContain("null", cr.OpenSubKey(@"ZALDELIX.Application.2019\CLSID").GetValueNames());
+            using (var clsid = cr.OpenSubKey(@"ZALDELIX.Application.2019\CLSID")) Assert.DoesNotContain("null", clsid.GetValueNames());
             cr.DeleteSubKeyTree("ZALDELIX.Application.2019", false);
         }
 
