@@ -257,6 +257,11 @@ namespace ValvoVo
                                 return true;
                         }
                     }
+                    catch (System.InvalidOperationException)
+                    {
+                        // the process ended during the scan (Mono reads its name only now)
+                        continue;
+                    }
                     catch (System.Exception)
                     {
                         // no access right
