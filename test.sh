@@ -25,9 +25,20 @@ for proj in "${projects[@]}"; do
   dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
   [ -f "$dll" ] || { echo "missing $dll" >&2; failed=$((failed + 1)); status=1; continue; }
   log=$(mktemp)
-  # Output goes to a file, not a pipe, so a stray child process cannot hold the run open; a hung
-  # test assembly is stopped after 15 minutes and counts as failed.
-  timeout -k 10 900 mono --debug "$runner" "$dll" -nologo -noshadow -parallel none > "$log" 2>&1 < /dev/null
+  # Output goes to a file, not a pipe, so a stray child process cannot hold the run open. A runner
+  # that hangs is stopped: 30 s after it has printed its summary (Mono can hang unloading the test
+  # AppDomain), or after 10 minutes in all, when the assembly counts as failed.
+  timeout -k 10 600 mono --debug "$runner" "$dll" -nologo -noshadow -parallel none > "$log" 2>&1 < /dev/null &
+  pid=$!
+  grace=0
+  while kill -0 "$pid" 2>/dev/null; do
+    sleep 1
+    if grep -q "TEST EXECUTION SUMMARY" "$log"; then
+      grace=$((grace + 1))
+      [ "$grace" -lt 30 ] || kill "$pid" 2>/dev/null
+    fi
+  done
+  wait "$pid"
   cat "$log"
   line=$(grep -E "^\s*$name\s+Total:" "$log" | tail -1)
   if [ -z "$line" ]; then failed=$((failed + 1)); status=1; rm -f "$log"; continue; fi
