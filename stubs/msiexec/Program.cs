@@ -14,8 +14,11 @@ static class Msiexec
     // A key it deletes is gone from disk at once; the process then ends, without Mono's shutdown (finalizers of the emulated registry under its lock).
     static int Main(string[] args)
     {
-        int code = Run(args);
+        int code;
+        try { code = Run(args); }
+        catch (System.Exception e) { System.Console.Error.WriteLine("ERROR: " + e.Message); code = 1; }
         System.Console.Out.Flush();
+        System.Console.Error.Flush();
         _exit(code);
         return code;
     }

@@ -18,7 +18,9 @@ static class Reg
     // its shutdown runs under a lock of its own; every key is closed here, so the process ends at once, without that shutdown.
     static int Main(string[] args)
     {
-        int code = Run(args);
+        int code;
+        try { code = Run(args); }
+        catch (Exception e) { Console.Error.WriteLine("ERROR: " + e.Message); code = 1; }
         Console.Out.Flush();
         Console.Error.Flush();
         _exit(code);
