@@ -54,8 +54,9 @@ namespace ValvoVo
 
             // Only args[0] is read, because the Run entry passes every option inside one pair of
             // quotes. It splits at each '/' that starts an option name, so "/language en /path D:\Sync"
-            // gives "", "language en" and "path D:\Sync", and a value may hold '/'.
-            string[] strParams = System.Text.RegularExpressions.Regex.Split(strParamString, @"(?:^|\s)/(?=\w+ )");
+            // gives "", "language en" and "path D:\Sync", and a value such as /srv or /tmp/x may hold '/'.
+            string[] strParams = System.Text.RegularExpressions.Regex.Split(strParamString, @"(?:^|\s)/(?=(?:language|path|product|version) )",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             foreach (string strP in strParams)
             {
                 if (string.IsNullOrEmpty(strP))

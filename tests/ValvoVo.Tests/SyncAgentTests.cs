@@ -36,6 +36,7 @@ namespace ValvoVo.Tests
                 Assert.Equal(exe + " \"/language en /path /tmp/sync root /product ValvoVoTest /version 2024\"", run.GetValue(Path.GetFileName(exe)));
                 run.DeleteValue(Path.GetFileName(exe));
             }
+            Assert.Equal("/srv", Start("/language en /path /srv /product ValvoVoTest /version 2024").SyncLocalRootPath);
         }
 
         [Theory]
