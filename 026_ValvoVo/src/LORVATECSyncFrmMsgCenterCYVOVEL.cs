@@ -67,6 +67,8 @@ namespace ValvoVo
         {
             // Hidden again on Load, since showing the form would otherwise make it visible.
             Hide();
+            // Mono's Windows Forms shows the window after Load has run: hide it once more then.
+            BeginInvoke(new MethodInvoker(Hide));
         }
         #endregion
 
