@@ -74,10 +74,11 @@ namespace WelroVex
         {
             WelroVexApp app = GetMigApp();
             SilentCallResult result = app.Run(args);
-            Console.WriteLine("{0}: {1}", app.Operation, result);
-            if (app.MigrateContext != null) Console.WriteLine("log: {0}", app.MigrateContext.LogMedia.LogFile);
+            // The result is posted first, so that it reaches the agent also when no one reads the output.
             if (app.Feedback != IntPtr.Zero)
                 PostMessage(app.Feedback, sMCResultReceived, (IntPtr)(int)SilentCallResult.Unused, (IntPtr)(int)result);
+            Console.WriteLine("{0}: {1}", app.Operation, result);
+            if (app.MigrateContext != null) Console.WriteLine("log: {0}", app.MigrateContext.LogMedia.LogFile);
             return result == SilentCallResult.Exception || result == SilentCallResult.ParamError || result == SilentCallResult.ResourceError ? 1 : 0;
         }
 
